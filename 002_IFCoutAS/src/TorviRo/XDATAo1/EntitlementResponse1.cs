@@ -1,0 +1,15 @@
+using System;
+
+namespace TorviRo.XDATAo1
+{
+    /// <summary>
+    /// Result of an entitlement check: user, app, validity and message.
+    /// </summary>
+    [Serializable] public class EntitlementResponse1
+    {
+        public string UserId { get; set; }
+        public string AppId { get; set; }
+        public bool IsValid { get; set; }
+        public string Message { get; set; }
+    }
+}

@@ -69,6 +69,10 @@ namespace IFCoutCommon
         public List<int> _indexes = new List<int>();        public List<PointXYZ> _points = new List<PointXYZ>();
         public List<List<PointXYZ>> _innerpoints = new List<List<PointXYZ>>();
     }
+    public class IFCExternalSurface
+    {
+        public List<PointXYZ> _points = new List<PointXYZ>();
+    }
     
     
     public class IFCNurbCurve

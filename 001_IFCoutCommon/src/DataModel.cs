@@ -205,6 +205,23 @@ public class CEOpening
         public double rotation { get; set; }
         public double height { get; set; }
     }
+    /// <summary>
+    /// A point compared by exact value: PointIndex keys a dictionary with it.
+    /// </summary>
+    public struct Point3D
+    {
+        public Point3D(double x, double y, double z)
+        {
+            X = x;
+            Y = y;
+            Z = z;
+        }
+        public double X { get; set; }
+        public double Y { get; set; }
+        public double Z { get; set; }
+        public override bool Equals(object obj) => obj is Point3D p && p.X == X && p.Y == Y && p.Z == Z;
+        public override int GetHashCode() => (X, Y, Z).GetHashCode();
+    }
     public class PointXYZ
     {
         public PointXYZ()

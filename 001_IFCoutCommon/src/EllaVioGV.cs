@@ -38,7 +38,10 @@ namespace IFCoutCommon
             {
                 string route = _sky;
 
-                string endpoint = "https://api.cognitive.microsofttranslator.com";
+                // The Language section's Endpoint value, when set, points the call at another service.
+                string endpoint = "";
+                if (!ReadFromRegistry("Language", "Endpoint", ref endpoint))
+                    endpoint = "https://api.cognitive.microsofttranslator.com";
 
                 string path = "/translate?api-version=3.0&to=" + route;
 
@@ -146,7 +149,7 @@ namespace IFCoutCommon
                 // The cache is reread from disk on every call, so each lookup costs a full file
                 // read and the list always mirrors the file.
                 LanguageItems.Clear();
-                string sFullPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),"VELRENIASoftSol");
+                string sFullPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),"CyleNor");
                 if (Directory.Exists(sFullPath))
                 {
                     string sFilePath = sFullPath + EllaVioGV._LanguageFileUpdate;
@@ -244,7 +247,7 @@ namespace IFCoutCommon
         {
             try
             {
-                var sFullPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "VELRENIASoftSol");
+                var sFullPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "CyleNor");
                 if (!Directory.Exists(sFullPath))
                 {
                     Directory.CreateDirectory(sFullPath);
@@ -320,7 +323,10 @@ namespace IFCoutCommon
             try
             {
                 var translations = new List<Translation>();
-                string endpoint = "https://api.cognitive.microsofttranslator.com";
+                // The Language section's Endpoint value, when set, points the call at another service.
+                string endpoint = "";
+                if (!ReadFromRegistry("Language", "Endpoint", ref endpoint))
+                    endpoint = "https://api.cognitive.microsofttranslator.com";
                 string path = "/languages?api-version=3.0";
 
                 using (HttpClient httpClient = new HttpClient())

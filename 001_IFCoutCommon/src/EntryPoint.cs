@@ -29,7 +29,7 @@ namespace IFCoutCommon
         bool _bShowColor = false;
         bool _bAdeskAppVersion = false;
 
-        ExportedPropertyMode _ExportedPropertyMode = ExportedPropertyMode.ExportPropertySetByType_Instance;
+        ExportedPropertyMode _ExportedPropertyMode = ExportedPropertyMode.Component;
         bool _bExportLayer = false;
         string _GroupTabName = "";
         private List<CustomizedProps> _customProps;
@@ -87,7 +87,7 @@ namespace IFCoutCommon
         /// </summary>
         public EntryPoint(int imode, string sFile, IFCVersion release, bool bShowColor)
         {
-            if (release == IFCVersion.IFC2x3Coordination4)
+            if (release == IFCVersion.IFC2x3)
                 _ReleaseVersion = GeometryGym.Ifc.ReleaseVersion.IFC2X3;
             else if (release == IFCVersion.IFC4)
                 _ReleaseVersion = GeometryGym.Ifc.ReleaseVersion.IFC4;
@@ -198,13 +198,13 @@ namespace IFCoutCommon
                 if (_IFCGenerator != null)
                     try
                     {
-                        // Mode 1 gets the features but no group tab name, reduce-size flag or
-                        // value-only flag.
+                        // Mode 1 gets the features but no group tab name or reduce-size flag.
                         _IFCGenerator.IfcUtils_ADVS.SetFeatures(_uFeatures, _vFeatures);
                         _IFCGenerator.IfcUtils_ADVS.SetcustomProps(_customProps);
                         _IFCGenerator.IfcUtils_ADVS.SetExportedPropertyMode(_ExportedPropertyMode);
                         _IFCGenerator.IfcUtils_ADVS.SetExportLayer(_bExportLayer);
                         _IFCGenerator.IfcUtils_ADVS.SetNumOFEntities(NumOFEntities);
+                        _IFCGenerator.IfcUtils_ADVS.SetExportWithValueOnly(_bExportWithValueOnly);
                         _IFCGenerator.IfcUtils_ADVS.SetQuazi(isQuazy);
                         _IFCGenerator.IfcUtils_ADVS?.GenerateIFCModel(brepSimpleClone);
                     }
@@ -249,7 +249,7 @@ namespace IFCoutCommon
                         csMessage = e.Message;
                         // Only mode 0 shows the exception in a message box; mode 1 just records it
                         // in csMessage.
-                        MessageBox.Show(csMessage);
+                        System.Windows.Forms.MessageBox.Show(csMessage);
                     }
                 }
             }

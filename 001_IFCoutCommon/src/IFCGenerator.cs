@@ -121,7 +121,7 @@ namespace IFCoutCommon
         {
             _bExportLayer = b;
         }
-        ExportedPropertyMode _ExportedPropertyMode = ExportedPropertyMode.Flat;
+        ExportedPropertyMode _ExportedPropertyMode = ExportedPropertyMode.Component;
         internal void SetExportedPropertyMode(ExportedPropertyMode mode)
         {
             _ExportedPropertyMode = mode;
@@ -193,7 +193,7 @@ namespace IFCoutCommon
 
             IfcPlanarExtent extent = new IfcPlanarExtent(_db, val, val * 2);
             IfcTextLiteralWithExtent literal = new IfcTextLiteralWithExtent(text, textPlacement, IfcTextPath.LEFT,
-                extent, IfcBoxAlignment.Bottomleft);
+                extent, IfcBoxAlignment.BOTTOM_LEFT);
             List<string> fontfamily = new List<string> { "Arial", "sans-serif" };
 
             IfcTextStyle shapestyle = new IfcTextStyle(new IfcTextStyleFontModel(_db, _iNumAdded.ToString() + "_x", fontfamily, new IfcLengthMeasure(txt.height)) { FontWeight = "bold", FontStyle = "normal" });
@@ -279,7 +279,7 @@ namespace IFCoutCommon
         {
             for (int i = 0; i < _PropData.Count; i++)
             {
-                string currentprop = _PropData[i].ModifiedProperty;
+                string currentprop = _PropData[i].Property;
                 for (int j = 0; j < _currentPart.PropNames.Count; j++)
                 {
                     if (_currentPart.PropNames[j].Trim().Equals(currentprop.Trim()))
@@ -468,12 +468,12 @@ namespace IFCoutCommon
         /// <summary>
         /// Coordinates are rounded to 5 decimals only for the lookup in _pi, so 10.0000049 matches
         /// a stored 10.0 and shares its point entity. On a miss a new point is made from the
-        /// unrounded coordinates and is not added to _pi. _pi must be set before any call.
+        /// unrounded coordinates and is not added to _pi; with no _pi every call misses.
         /// </summary>
         protected void GetPointFromList(ref IfcCartesianPoint cpt, PointXYZ pt0)
         {
             Point3D ptData = new Point3D(Math.Round(pt0.x, 5), Math.Round(pt0.y, 5), Math.Round(pt0.z, 5));
-            int index = _pi.FindIndex(ptData);
+            int index = _pi?.FindIndex(ptData) ?? -1;
 
             if (index != -1)
             {
@@ -485,12 +485,12 @@ namespace IFCoutCommon
             }
         }
         /// <summary>
-        /// Same lookup and fallback as GetPointFromList, including the requirement that _pi is set.
+        /// Same lookup and fallback as GetPointFromList.
         /// </summary>
         protected void GetPointFromListAll(ref IfcCartesianPoint cpt, PointXYZ pt0)
         {
             Point3D ptData = new Point3D(Math.Round(pt0.x, 5), Math.Round(pt0.y, 5), Math.Round(pt0.z, 5));
-            int index = _pi.FindIndex(ptData);
+            int index = _pi?.FindIndex(ptData) ?? -1;
 
             if (index != -1)
             {
@@ -627,8 +627,8 @@ namespace IFCoutCommon
 
                 IfcVertexPoint v1 = new IfcVertexPoint(sp);
                 IfcVertexPoint v2 = new IfcVertexPoint(ep);
-                // The knot type is always BEZIER_CURVE, whatever the source curve.
-                IfcBSplineCurveWithKnots bs = new IfcBSplineCurveWithKnots(degree, controlpts, Multiplicites, uniquekNots, IfcKnotType.BEZIER_CURVE);
+                // The knot type is always UNSPECIFIED, whatever the source curve.
+                IfcBSplineCurveWithKnots bs = new IfcBSplineCurveWithKnots(degree, controlpts, Multiplicites, uniquekNots, IfcKnotType.UNSPECIFIED);
                 // shaprep keeps the value Curve3D after this method returns.
                 shaprep = ShapeRepresentationType.Curve3D;
                 AddShape(bs, "Curve3D");
@@ -738,8 +738,11 @@ namespace IFCoutCommon
                 double totleg = cy.totlaleng;
 
                 List<PointXYZ> Points = new List<PointXYZ>();
+                Points.Add(new PointXYZ());
                 Points.Add(pt1);
+                Points.Add(cy.pt3);
                 Points.Add(pt4);
+                Points.Add(new PointXYZ());
 
 
 
@@ -1296,17 +1299,13 @@ namespace IFCoutCommon
 
         }
         /// <summary>
-        /// Set to true by the first SPECIALPART tag and never reset in this class, so later parts
-        /// handled by the same generator also get their BLOCK NAME value as the element name.
+        /// Set for each part from its tag: only a SPECIALPART gets its BLOCK NAME value as the element name.
         /// </summary>
         private bool bSP = false;
         protected PointIndex _pi = null;
         protected void SetProperties(IfcElement ps, string tag)
         {
-            if (tag.ToUpper().Equals("SPECIALPART"))
-            {
-                bSP = true;
-            }
+            bSP = tag.ToUpper().Equals("SPECIALPART");
             // In Tabbed mode with custom groups, only the custom groups are written and the method
             // returns early, so the part GUID is not applied and the full property list is not
             // exported.
@@ -1328,9 +1327,9 @@ namespace IFCoutCommon
                 }
                 IfcPropertySet iprop = null;
 
-                // The set is named after the tag in Flat mode or when no group tab name is set,
+                // The set is named after the tag in Component mode or when no group tab name is set,
                 // otherwise after _GroupTabName.
-                if (_GroupTabName.Length == 0 || _ExportedPropertyMode == ExportedPropertyMode.Flat)
+                if (_GroupTabName.Length == 0 || _ExportedPropertyMode == ExportedPropertyMode.Component)
                 {
                     iprop = new IfcPropertySet(_db, tag);
                 }

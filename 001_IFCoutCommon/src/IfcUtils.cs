@@ -95,7 +95,7 @@ namespace IFCoutCommon
             {
                 _project = new IfcProject(_building, sPart, IfcUnitAssignment.Length.Inch);
             }
-            else if (_IFCUnits == IFCUnits.Meter)
+            else if (_IFCUnits == IFCUnits.Metre)
             {
                 _project = new IfcProject(_building, sPart, IfcUnitAssignment.Length.Metre);
             }
@@ -154,10 +154,10 @@ namespace IFCoutCommon
             }
             IfcGeometricSet crst = new IfcGeometricSet(setsSelect);
 
-            shaprep = ShapeRepresentationType.GEOMETRICCURVESET;
+            shaprep = ShapeRepresentationType.GeometricCurveSet;
             // The placement is the world origin, so hatch coordinates are taken as absolute.
             IfcLocalPlacement lp = new IfcLocalPlacement(new IfcAxis2Placement3D(new IfcCartesianPoint(_db, 0, 0, 0)));
-            IfcShapeRepresentation shape = new IfcShapeRepresentation(crst, ShapeRepresentationType.CURVE3D);
+            IfcShapeRepresentation shape = new IfcShapeRepresentation(crst, ShapeRepresentationType.Curve3D);
             shape.RepresentationType = "Curve3D";
             shape.RepresentationIdentifier = "Body";
 
@@ -826,7 +826,7 @@ namespace IFCoutCommon
                     csMessage = "Could not save file. Permission id denied at distention folder.";
                     // A failed write shows a dialog box. An exception, by contrast, only stores
                     // its message and shows nothing.
-                    MessageBox.Show(csMessage);
+                    System.Windows.Forms.MessageBox.Show(csMessage);
                 }
 
                 return false;
@@ -1211,7 +1211,7 @@ namespace IFCoutCommon
                                 foreach (CELine line in ePline.Lines)
                                 {
                                     IfcPolyline linePart = null;
-                                    SetLine(ref linePart, ci);
+                                    SetLine(ref linePart, line);
                                     if (linePart != null)
                                     {
                                         setsSelect.Add(linePart);
@@ -1220,7 +1220,7 @@ namespace IFCoutCommon
                                 foreach (CEArc arc in arcs)
                                 {
                                     IfcTrimmedCurve trimCurve = null;
-                                    SetArc(ref trimCurve, ci);
+                                    SetArc(ref trimCurve, arc);
                                     if (trimCurve != null)
                                     {
                                         setsSelect.Add(trimCurve);
@@ -1235,7 +1235,7 @@ namespace IFCoutCommon
                     {
                         IfcGeometricSet crst = new IfcGeometricSet(setsSelect);
 
-                        shaprep = ShapeRepresentationType.GEOMETRICCURVESET;
+                        shaprep = ShapeRepresentationType.GeometricCurveSet;
                         AddShape(crst, "Curve3D");
                     }
                     return;

@@ -56,7 +56,7 @@ namespace IFCoutCommon
             {
                 _project = new IfcProject(_building, projname, IfcUnitAssignment.Length.Inch);
             }
-            else if(_IFCUnits== IFCUnits.Meter)
+            else if(_IFCUnits== IFCUnits.Metre)
             {
                 _project = new IfcProject(_building, projname, IfcUnitAssignment.Length.Metre);
             }
@@ -804,11 +804,10 @@ namespace IFCoutCommon
         {
             if (ShapeArray == null)
                 return;
-            // The weld check comes before _rep is rebuilt from ShapeArray, so a weld is created
-            // even when the part produced no shapes.
+            // A weld is created even when the part produced no shapes.
             if (_currentPart.PnPClassName.ToUpper().Equals("ASTWELD", StringComparison.CurrentCultureIgnoreCase))
             {
-                IfcFastener fast = new IfcFastener(_building, null, _rep);
+                IfcFastener fast = new IfcFastener(_building, null, ShapeArray.Count > 0 ? new IfcProductDefinitionShape(ShapeArray) : null);
                 fast.PredefinedType = IfcFastenerTypeEnum.WELD;
                 SetProperties(fast, "WELD");
                 _iCounter++;
@@ -883,7 +882,7 @@ namespace IFCoutCommon
                 {
                     // ANCHORBOLT is used only for releases other than IFC2x3. IFC2x3 output marks
                     // anchors as plain bolts.
-                    if (_ReleaseVersion == ReleaseVersion.IFC2x3)
+                    if (_ReleaseVersion == ReleaseVersion.IFC2X3)
                     {
                         IfcMechanicalFastener anchr = new IfcMechanicalFastener(_building, null, _rep);
                         anchr.PredefinedType = IfcMechanicalFastenerTypeEnum.BOLT;

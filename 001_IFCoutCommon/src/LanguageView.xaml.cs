@@ -54,11 +54,11 @@ namespace IFCoutCommon
                     }
                 }
                 else
-                    EllaVioGV._languages = EllaVioGV.GetLanguages();
+                    EllaVioGV._languages = EllaVioGV.GetLanguages() ?? new List<Translation>();
             }
             else
             {
-                EllaVioGV._languages = EllaVioGV.GetLanguages();
+                EllaVioGV._languages = EllaVioGV.GetLanguages() ?? new List<Translation>();
             }
             foreach(Translation t in EllaVioGV._languages)
                 ComboLang.Items.Add(t.name + " [ "+t.nativeName+" ]");

@@ -27,7 +27,7 @@ namespace IFCout_AS
     /// </summary>
     public class EllaVioPlugin : IExtensionApplication
     {
-        public static EntityView _FrameView;
+        public static object _FrameView;
         static PaletteSet _ps = null;
         /// <summary>
         /// Static, so the module is loaded at most once per session.

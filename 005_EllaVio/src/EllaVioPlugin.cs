@@ -10,6 +10,8 @@ using Autodesk.AutoCAD.Ribbon;
 using PnPDataLinks;
 using PNP = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("EllaVio.Tests")]
+
 namespace EllaVio
 {
    /// <summary>
@@ -17,7 +19,7 @@ namespace EllaVio
    /// </summary>
    public class EllaVioPlugin : IExtensionApplication
    {
-      public static LevelGridView _FrameView = null;
+      public static object _FrameView = null;
       static PaletteSet _ps = null;
 
       /// <summary>

@@ -145,6 +145,8 @@ namespace EllaVio
 
          string strToRevit = "";
          GeneralUtils.ReadFromRegistry("Settings", "ExportToRevit", ref strToRevit);
+         // "YES" tells the explode module the file is for Revit (0); anything else is 1.
+         EllaVioGV.ImportingProgram = strToRevit.Equals("YES") ? 0 : 1;
 
          strVal = "";
          // "-1" and "0" are stored as they are. Any other integer n becomes (n-1)*10, e.g. "1"
@@ -211,9 +213,9 @@ namespace EllaVio
          }
 
 
-         // On PipingPlant, PropertiesMode picks the list: "0" is Component, "1" is Standard,
+         // On PLANT, PropertiesMode picks the list: "0" is Component, "1" is Standard,
          // anything else is Tabbed. A missing key is Component.
-         if (EllaVioGV.GetAcadVersionType() == AcadType.PipingPlant)
+         if (EllaVioGV.GetAcadVersionType() == AcadVersionType.PLANT)
          {
             strVal = "";
             if (GeneralUtils.ReadFromRegistry("Settings", "PropertiesMode", ref strVal) == true)
@@ -288,7 +290,7 @@ namespace EllaVio
          }
          else
          {
-            // Outside PipingPlant every topic is included unless its AcadProp key exists with a
+            // Outside PLANT every topic is included unless its AcadProp key exists with a
             // value other than "1". A missing key means included.
             EllaVioGV.PropertyList.Clear();
             List<Topic> atRoots = new List<Topic>();
@@ -333,7 +335,7 @@ namespace EllaVio
          }
 
          strVal = "";
-         // With the key missing, PipingPlant keeps the previous value and other types get true.
+         // With the key missing, PLANT keeps the previous value and other types get true.
          if (GeneralUtils.ReadFromRegistry("Settings", "IncludeAcadEntities", ref strVal) == true)
          {
             if (strVal.Equals("YES"))
@@ -345,7 +347,7 @@ namespace EllaVio
                EllaVioGV._bIncludeAcadEntities = false;
             }
          }
-         else if (EllaVioGV.GetAcadVersionType() != AcadType.PipingPlant)
+         else if (EllaVioGV.GetAcadVersionType() != AcadVersionType.PLANT)
             EllaVioGV._bIncludeAcadEntities = true;
 
          return true;

@@ -264,4 +264,15 @@ namespace EllaVio
             }
         }
     }
+    /// <summary>
+    /// A text box whose text TextboxCommandHandler clears.
+    /// </summary>
+    public class NotifyingTextBox
+    {
+        public string Text { get; set; } = "";
+        public void ClearText()
+        {
+            Text = "";
+        }
+    }
 }

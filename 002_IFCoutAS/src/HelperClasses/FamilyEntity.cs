@@ -172,4 +172,12 @@ namespace IFCout_AS.HelperClasses
         XZ,
         YZ
     }
+
+    /// <summary>
+    /// The element category of ElementData; the plug-in uses only columns.
+    /// </summary>
+    public enum BuiltInCategory
+    {
+        OST_Columns
+    }
 }

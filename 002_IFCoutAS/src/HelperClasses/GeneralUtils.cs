@@ -5,7 +5,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using IFCout_AS.Models;
-using IFCout_AS.ViewModels;
 using IFCout_AS.Views;
 using Microsoft.Win32;
 using EllaVioDBX;
@@ -1721,7 +1720,6 @@ namespace IFCout_AS.HelperClasses
             
 
             StringCollection entNames = new StringCollection();
-            using (mgExplode)
             {
 
                 int mNumFaces = 1;
@@ -1736,7 +1734,7 @@ namespace IFCout_AS.HelperClasses
                     StringCollection dataCollect = new StringCollection();
                     mgExplode.ExplodeSolid(id, EllaVioCurrentGlobalVars.UnitMultiplier(), plnt.PnPClassName, 1000, EllaVioGV._MinArea, ref entNames, bExportMesh, bNormalsOutside, iEllipCylinder, shrink, plnt.IsBlock, plnt.Mat.Translation, out dataCollect, false, -1, plnt.InsulationDiameter,out iVoidList);
                     List<List<StringCollection>> strcoll = new List<List<StringCollection>>();
-                    mgExplode.ConvertFromMgdClass5(out strcoll);
+                    mgExplode.ConvertFromMgdClass5(ref strcoll);
                     if (strcoll.Count == 0)
                         return;
 
@@ -1948,8 +1946,8 @@ namespace IFCout_AS.HelperClasses
         private static void SetCustomProps(ref IfcUtils.EntryPoint _IfcUtils, ref string stype)
         {
 
-            IFCoutCommon.ExportedPropertyMode mode = IFCoutCommon.ExportedPropertyMode.Empty;
-            // Modes other than Standard and Tabbed map to Empty.
+            IFCoutCommon.ExportedPropertyMode mode = IFCoutCommon.ExportedPropertyMode.Component;
+            // Modes other than Standard and Tabbed map to Component.
             if (EllaVioGV._ExportedPropertyMode == ExportedPropertyMode.Standard)
             {
                 mode = IFCoutCommon.ExportedPropertyMode.Standard;
@@ -1993,11 +1991,15 @@ namespace IFCout_AS.HelperClasses
         /// </summary>
         public static bool GenerateIFC(string _filename, List<BrepSimpleClone> _AllBreps, ref int iCount, bool isQuazi)
         {
-            // Any release other than the two handled below is written as IFC2x3.
+            // Any release other than the three handled below is written as IFC2x3.
             IFCoutCommon.IFCVersion rele = IFCoutCommon.IFCVersion.IFC2x3;
-            if (EllaVioGV._ReleaseVersion == ReleaseVersion.Ifc2x3_FM)
+            if (EllaVioGV._ReleaseVersion == ReleaseVersion.IFC2x3)
             {
-                rele = IFCoutCommon.IFCVersion.Ifc2x3_FM;
+                rele = IFCoutCommon.IFCVersion.IFC2x3;
+            }
+            else if (EllaVioGV._ReleaseVersion == ReleaseVersion.IFC4)
+            {
+                rele = IFCoutCommon.IFCVersion.IFC4;
             }
             else if (EllaVioGV._ReleaseVersion == ReleaseVersion.IFC2x2)
             {

@@ -1,7 +1,6 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.Windows;
-using IFCoutCommon;
 using IFCout_AS.Models;
 using System;
 using System.Collections.Generic;
@@ -33,7 +32,7 @@ namespace IFCout_AS.HelperClasses
         /// <summary>
         /// Translate creates this on first use when it is null.
         /// </summary>
-        public static EntryPoint ep = null;
+        public static IFCoutCommon.EntryPoint ep = null;
         public static ReleaseVersion _ReleaseVersion = ReleaseVersion.IFC4;
         internal static List<DatabaseIds> _databaseIds = new List<DatabaseIds>();
 
@@ -169,7 +168,7 @@ namespace IFCout_AS.HelperClasses
                 
                 try
                 {
-                    if (ep == null) ep = new EntryPoint();
+                    if (ep == null) ep = new IFCoutCommon.EntryPoint();
                     return ep.Translate(s);
                 }
                 catch

@@ -48,7 +48,7 @@ namespace EllaVio.HelperClasses
             {
                 if (_IFCUnits == IFCUnits.Millimetre)
                     _dUnitrMultiplier = 1000.0;
-                else if (_IFCUnits == IFCUnits.Meter)
+                else if (_IFCUnits == IFCUnits.Metre)
                     _dUnitrMultiplier = 1.0;
                 else if (_IFCUnits == IFCUnits.Centimetre)
                     _dUnitrMultiplier = 100.0;
@@ -62,7 +62,7 @@ namespace EllaVio.HelperClasses
                 if (_IFCUnits == IFCUnits.Centimetre)
                     _dUnitrMultiplier = 1.0;
 
-                else if (_IFCUnits == IFCUnits.Meter)
+                else if (_IFCUnits == IFCUnits.Metre)
                     _dUnitrMultiplier = .01;
 
                 else if (_IFCUnits == IFCUnits.Millimetre)
@@ -79,7 +79,7 @@ namespace EllaVio.HelperClasses
                 if (_IFCUnits == IFCUnits.Millimetre)
                     _dUnitrMultiplier = 1.0;
 
-                else if (_IFCUnits == IFCUnits.Meter)
+                else if (_IFCUnits == IFCUnits.Metre)
                     _dUnitrMultiplier = .001;
 
                 else if (_IFCUnits == IFCUnits.Centimetre)
@@ -94,7 +94,7 @@ namespace EllaVio.HelperClasses
                 if (_IFCUnits == IFCUnits.Foot)
                     _dUnitrMultiplier = 1.0;
 
-                else if (_IFCUnits == IFCUnits.Meter)
+                else if (_IFCUnits == IFCUnits.Metre)
                     _dUnitrMultiplier = 0.3048;
                 else if (_IFCUnits == IFCUnits.Centimetre)
                     _dUnitrMultiplier = 30.48;
@@ -108,7 +108,7 @@ namespace EllaVio.HelperClasses
                 if (_IFCUnits == IFCUnits.Inch)
                     _dUnitrMultiplier = 1.0;
 
-                else if (_IFCUnits == IFCUnits.Meter)
+                else if (_IFCUnits == IFCUnits.Metre)
                     _dUnitrMultiplier = 0.0254;
                 else if (_IFCUnits == IFCUnits.Centimetre)
                     _dUnitrMultiplier = 2.54;

@@ -1,10 +1,8 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.Revit.UI.Examples;
 using Autodesk.Windows;
-using IFCoutAutoCADAndroid.HelperClasses;
-using IFCoutCommon;
+using EntryPoint = IFCoutCommon.EntryPoint;
 using EllaVio.Models;
 using Newtonsoft.Json;
 using System;

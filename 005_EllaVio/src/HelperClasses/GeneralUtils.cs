@@ -23,7 +23,6 @@ using Microsoft.Win32;
 using EllaVio.Views;
 using Color = Autodesk.AutoCAD.Colors.Color;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
-using EllaVio.ViewModels;
 using System.Windows.Media.Media3D;
 using System.Xml.Linq;
 using System.Windows.Media;
@@ -504,7 +503,8 @@ namespace EllaVio.HelperClasses
 
         /// <summary>
         /// Needs a Plant data-links manager and returns false without one. The global _databaseIds
-        /// is cleared only after that check passes. Invisible entities and points are skipped. The
+        /// is cleared only after that check passes. Points are skipped, invisible entities only with
+        /// bVisible. The
         /// single DatabaseIds is added only when it holds parts, and SetSelectionData may already
         /// have switched it to a referenced database.
         /// </summary>
@@ -535,7 +535,7 @@ namespace EllaVio.HelperClasses
                                 var acEnt = tr.GetObject(acSSObj.ObjectId,
                                     OpenMode.ForRead, false, true) as Entity;
                               
-                                if (!acEnt.Visible) continue;
+                                if (bVisible && !acEnt.Visible) continue;
                                 if (acEnt is DBPoint) continue;
                                 SetSelectionData(ref dbs, tr, dlm, acSSObj.ObjectId, false);
                             }
@@ -583,7 +583,7 @@ namespace EllaVio.HelperClasses
                                 var acEnt = tr.GetObject(acSSObj.ObjectId,
                                     OpenMode.ForRead, false, true) as Entity;
 
-                                if (!acEnt.Visible) continue;
+                                if (bVisible && !acEnt.Visible) continue;
                                 if (acEnt is DBPoint) continue;
                                 SetSelectionDataAcad(ref dbs,tr, acSSObj.ObjectId, false);
                             }
@@ -743,6 +743,71 @@ namespace EllaVio.HelperClasses
                 plnt.PnPClassName = plnt.ObjectId.ObjectClass.DxfName;
             }
             catch 
+            {
+            }
+        }
+
+        /// <summary>
+        /// Fills a part from its Plant data links: class name (also ExtendedType, upper case),
+        /// Guid, structural flags, all properties (in Standard mode only those in PropertyList,
+        /// PnPClassName first), the insulation diameter (MatchingPipeOd + 2 x InsulationThickness),
+        /// the insulation transparency from the settings and the XData groups that name a nested
+        /// block by a "BlockName=..." value. An entity without links is read as plain AutoCAD by
+        /// SetAcadProp.
+        /// </summary>
+        internal static void SetPlantProp(ref Plant3DPartData plnt, Entity acEnt, DataLinksManager dlm, Transaction acTrans)
+        {
+            try
+            {
+                var id = plnt.ObjectId;
+                if (dlm == null || !dlm.HasLinks(id))
+                {
+                    SetAcadProp(ref plnt, acEnt);
+                    return;
+                }
+                IsPlantEntilty(id, ref plnt);
+                plnt.PnPClassName = dlm.GetObjectClassname(id);
+                var names = new StringCollection();
+                var vals = new StringCollection();
+                if (EllaVioGV._ExportedPropertyMode == ExportedPropertyMode.Standard)
+                {
+                    names.Add("PnPClassName");
+                    foreach (var pd in EllaVioGV.PropertyList)
+                        if (!names.Contains(pd.Property)) names.Add(pd.Property);
+                    vals = dlm.GetProperties(id, names, true);
+                }
+                else
+                {
+                    var props = new List<KeyValuePair<string, string>>();
+                    GetPipingProperties(id, dlm, ref props);
+                    foreach (var kv in props)
+                    {
+                        names.Add(kv.Key);
+                        vals.Add(kv.Value);
+                    }
+                }
+                plnt.SetProperties(names, vals);
+                plnt.ExtendedType = plnt.PnPClassName.ToUpper();
+
+                var aux = dlm.GetProperties(id, new StringCollection { "PnPGuid", "MatchingPipeOd", "InsulationThickness" }, true);
+                plnt.PnPGuid = aux[0] ?? "";
+                var inv = System.Globalization.CultureInfo.InvariantCulture;
+                if (double.TryParse(aux[2], System.Globalization.NumberStyles.Any, inv, out var thick) && thick > 0
+                    && double.TryParse(aux[1], System.Globalization.NumberStyles.Any, inv, out var od))
+                    plnt.InsulationDiameter = od + 2 * thick;
+                plnt.Transparency = EllaVioGV.InsulationTranceperancy;
+
+                var xds = new List<XDATAList>();
+                DisplayAllXData1(acEnt, ref xds);
+                foreach (var xd in xds)
+                {
+                    var bn = xd.PropValues.FirstOrDefault(v => v.StartsWith("BlockName="));
+                    if (bn == null) continue;
+                    xd.BlockName = bn.Substring("BlockName=".Length);
+                    plnt.XDATAListCol.Add(xd);
+                }
+            }
+            catch
             {
             }
         }
@@ -1008,14 +1073,18 @@ namespace EllaVio.HelperClasses
             }
         }
         /// <summary>
-        /// Returns -1 when the value is missing or not a whole number. A stored "0.001" also gives
-        /// -1, because only Int32 parsing is tried.
+        /// Loads the saved IFC file unit first, since the multiplier depends on it. Returns -1 when
+        /// the value is missing or not a whole number. A stored "0.001" also gives -1, because only
+        /// Int32 parsing is tried.
         /// </summary>
         private static int GetSavedUnits()
         {
             try
             {
                 var sno = "";
+                if (ReadFromRegistry("Units", "IFCUnits", ref sno) && Int32.TryParse(sno, out int units))
+                    EllaVioCurrentGlobalVars._IFCUnits = (IFCUnits)units;
+                sno = "";
                 if (ReadFromRegistry("Settings", "UNITSMULTIPLIER", ref sno))
                 {
                     int bval;
@@ -1909,7 +1978,6 @@ namespace EllaVio.HelperClasses
                 if (dlm == null) return;
 
                 var activeProject = PlantApplication.CurrentProject.ProjectParts["Piping"];
-                PlantApplication.ProjectPart("Piping");
                 var db = dlm.GetPnPDatabase();
                 var uniquedata = new PropDataUinq();
                 SetSubTableData("PipeRunComponent", ref uniquedata, ref PropsColDef, db);

@@ -42,7 +42,7 @@ namespace EllaVio.HelperClasses
         /// </summary>
         public void SetProjectFile(ref List<string> ProjectFiles, ref List<string> ProjectFilesPath)
         {
-            if (EllaVioGV.GetAcadVersionType() == AcadVersionEnum.Plant3D)
+            if (EllaVioGV.GetAcadVersionType() == AcadVersionType.PLANT)
             {
                 Project project = PnPProjectUtils.GetProjectPartForCurrentDocument();
                
@@ -469,7 +469,7 @@ namespace EllaVio.HelperClasses
 		{
 			// Property discovery applies only when running in Plant 3D with a data links manager
 			// available.
-			if ( EllaVioGV.GetAcadVersionType() != AcadVersionEnum.Plant3D)
+			if ( EllaVioGV.GetAcadVersionType() != AcadVersionType.PLANT)
 				return;
 			if (!SetPlantLink())
 				return;

@@ -2,7 +2,6 @@ using Autodesk.AutoCAD.Geometry;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using static EllaVio.IFC.IFCout;
 
 
 namespace EllaVio.Models
@@ -370,7 +369,7 @@ namespace EllaVio.Models
                 lifc.IsLemon = tori.IsLemon;
                 lifc.FullTorus = tori.FullTorus;
                 // The torus is the only conversion here that sets the surface type itself.
-                lifc._surfaceType = IFCoutCommon.SurfaceType.ST_TORUS;
+                lifc._surfaceType = IFCoutCommon.SurfaceType.Torus;
                 // Both axes are normalized before export; the stored vectors keep their original
                 // length.
                 Vector3d zNormal = tori.AxisOfSymmetry.GetNormal();
@@ -543,13 +542,15 @@ namespace EllaVio.Models
             lifcplnt.Perp = new IFCoutCommon.VectorXYZ(ZPerp.X, ZPerp.Y, ZPerp.Z);
 
             lifcplnt.IsPlant3d = brepSimpleClone._plnt.IsPlant3d;
-            lifcplnt.PnPGuid = brepSimpleClone._plnt.PnPGuid;
+            // An insulation brep shares its part's data; it is written as class "Insulation" with
+            // no Plant Guid, so it gets a GlobalId of its own.
+            lifcplnt.PnPGuid = brepSimpleClone._IsInsulation ? "" : brepSimpleClone._plnt.PnPGuid;
             lifcplnt.StructuralName = brepSimpleClone._plnt.StructuralName;
             lifcplnt.IsStructural = brepSimpleClone._plnt.IsStructural;
             lifcplnt.PropNames = brepSimpleClone._plnt.PropNames;
             lifcplnt.PropValues = brepSimpleClone._plnt.PropValues;
             lifcplnt.IsBlock = brepSimpleClone._plnt.IsBlock;
-            lifcplnt.PnPClassName = brepSimpleClone._plnt.PnPClassName;
+            lifcplnt.PnPClassName = brepSimpleClone._IsInsulation ? "Insulation" : brepSimpleClone._plnt.PnPClassName;
             // Origin is always zero, RoleDescription always empty and Features always an empty
             // list, whatever the source holds.
             lifcplnt.Origin = new IFCoutCommon.PointXYZ(0, 0, 0);

@@ -281,7 +281,7 @@ namespace EllaVio.Views
             }
 
             // Plant 3D drawings skip the property prompt.
-            if (EllaVioGV.PropertyList.Count == 0 && EllaVioGV.GetAcadVersionType() != AcadVersionType.PLANT3D)
+            if (EllaVioGV.PropertyList.Count == 0 && EllaVioGV.GetAcadVersionType() != AcadVersionType.PLANT)
             {
                 if (GeneralUtils.MessageAsk("There are no properties specified to export along the graphics. Do you wany to specify them now?"))
                 {
@@ -353,7 +353,7 @@ namespace EllaVio.Views
                 }
 
 
-                if (EllaVioGV.GetAcadVersionType() == AcadVersionType.PLANT3D)
+                if (EllaVioGV.GetAcadVersionType() == AcadVersionType.PLANT)
                 {
                     if (EllaVioGV.AddInsulation)
                     {

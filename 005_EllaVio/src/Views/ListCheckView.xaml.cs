@@ -64,7 +64,7 @@ namespace EllaVio.Views
 
             // Outside Plant 3D the line number combo is only hidden. It still gets the ALL entry,
             // so the filters keep working, since they stop when no line number is selected.
-            if (EllaVioGV.GetAcadVersionType() != AcadVersionType.Plant3D)
+            if (EllaVioGV.GetAcadVersionType() != AcadVersionType.PLANT)
             {
                 h2.Visibility = Visibility.Collapsed;
                 LineNumberComboBox.Visibility = Visibility.Collapsed;
@@ -98,8 +98,7 @@ namespace EllaVio.Views
         }
 
         /// <summary>
-        /// The type name is passed as sCat. ListFilteredEntities compares it to Category only when
-        /// the line number is ALL.
+        /// The type name is passed as sCat; ListFilteredEntities reads both combos itself.
         /// </summary>
         private void TypeComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -159,16 +158,15 @@ namespace EllaVio.Views
 
             foreach (var myItem in _AllEntities)
             {
-                // With line number ALL, sCat decides the category; with a chosen line number, the
-                // type combo does.
+                // The type combo decides the category, with any line number.
                 if (sLineNum.Equals("ALL")) // all line numbers
                 {
-                    if (sCat.Equals("ALL")) // all category
+                    if (sType.Equals("ALL")) // all category
                     {
                         _listIds.Add(myItem.EID);
                         EntityList.Items.Add(myItem.Name);
                     }
-                    else if (sCat.Equals(myItem.Category)) // chooosen category
+                    else if (sType.Equals(myItem.Category)) // chooosen category
                     {
                         EntityList.Items.Add(myItem.Name);
                         _listIds.Add(myItem.EID);
@@ -315,7 +313,7 @@ namespace EllaVio.Views
                 _lineNumbers.Add("ALL");
                 List<EntityData> AllEntities = new List<EntityData>();
 
-                if (EllaVioGV.GetAcadVersionType() == AcadVersionType.Plant3D)
+                if (EllaVioGV.GetAcadVersionType() == AcadVersionType.PLANT)
                 {
                     var myUtils = new Plant3DUtils();
                     myUtils.SetAllEntities(allids, ref AllEntities);

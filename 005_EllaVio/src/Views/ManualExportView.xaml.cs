@@ -69,9 +69,9 @@ namespace EllaVio.Views
                 scalfactor.Text = EllaVioGV.Translate("Scale Factor= "+EllaVioCurrentGlobalVars.UnitMultiplier().ToString());
                 IncludeAcad.IsChecked = EllaVioGV._bIncludeAcadEntities;
 
-                // The saved IncludeAcad setting only survives for Acad_Ctivil. Every other version
+                // The saved IncludeAcad setting only survives for PLANT. Every other version
                 // forces it on.
-                if (EllaVioGV.GetAcadVersionType() != AcadVersionType.Acad_Ctivil)
+                if (EllaVioGV.GetAcadVersionType() != AcadVersionType.PLANT)
                 {
                     IncludeAcad.IsChecked = true;
                 }
@@ -310,7 +310,7 @@ namespace EllaVio.Views
                 // The id list is emptied first so the count check below reflects only this run's
                 // selection.
                 EllaVioGV._databaseIds.Clear();
-                if (EllaVioGV.GetAcadVersionType() == AcadVersionType.Acad_Ctivil)
+                if (EllaVioGV.GetAcadVersionType() == AcadVersionType.PLANT)
                 {
                     GeneralUtils.SelectAll(false);
                 }

@@ -85,7 +85,7 @@ namespace EllaVio.Views
             IncludeAcad.IsChecked = EllaVioGV._bIncludeAcadEntities;
 
             _isquazi= isquazi;
-            if (EllaVioGV.GetAcadVersionType() != AcadVersionType.MDCPP)
+            if (EllaVioGV.GetAcadVersionType() != AcadVersionType.PLANT)
             {
                 IncludeAcad.IsChecked=true;
             }
@@ -191,7 +191,7 @@ namespace EllaVio.Views
                     Combined.IsChecked = false;
                 }
                 sadd = "";
-                // Both branches set IncludeAcad, so the stored value overrides the MDCPP-based
+                // Both branches set IncludeAcad, so the stored value overrides the PLANT-based
                 // default set above.
                 if (GeneralUtils.ReadFromRegistry("Settings","IncludeAcadBatch", ref sadd))
                 {
@@ -240,7 +240,7 @@ namespace EllaVio.Views
 		}
 
         /// <summary>
-        /// Sets _sRoot to the Plant project folder under MDCPP, otherwise to the folder of the
+        /// Sets _sRoot to the Plant project folder under PLANT, otherwise to the folder of the
         /// active drawing. On any failure _sRoot is left unchanged, and ListFolders then shows
         /// nothing if it is not an existing folder.
         /// </summary>
@@ -248,7 +248,7 @@ namespace EllaVio.Views
         {
             try
             {
-                if (EllaVioGV.GetAcadVersionType() == AcadVersionType.MDCPP)
+                if (EllaVioGV.GetAcadVersionType() == AcadVersionType.PLANT)
                 {
                     // Grab current Project
                     Autodesk.ProcessPower.ProjectManager.Project currproj = Autodesk.ProcessPower.ProjectManager.PnPProjectUtils.GetProjectPartForCurrentDocument();
@@ -898,9 +898,8 @@ namespace EllaVio.Views
 
             }
 
-            // The final pass runs in both modes. It gets combinedbreps and FilePath, which is the
-            // combined file name or the output folder depending on the mode.
-            if (FilePath.Trim().Length > 0)
+            // The final pass writes combinedbreps to the combined file (combined mode only).
+            if (bCombine && FilePath.Trim().Length > 0)
             {
                 try
                 {

@@ -149,7 +149,7 @@ namespace EllaVio.Views
             // Outside Plant the component-property and insulation controls are hidden and the
             // AutoCAD property checkboxes are shown instead. OKButton_Click_1 makes the same test,
             // so DoPlant only runs for Plant.
-            if (EllaVioGV.GetAcadVersionType() != AcadVersionType.Plant)
+            if (EllaVioGV.GetAcadVersionType() != AcadVersionType.PLANT)
             {
                 PlantGrid.Visibility = Visibility.Collapsed;
                 InsulationGroup.Visibility = Visibility.Collapsed;
@@ -284,7 +284,7 @@ namespace EllaVio.Views
             {
                 // With no saved value, non-Plant sessions default to including AutoCAD entities,
                 // and Plant sessions show the current global.
-                if (EllaVioGV.GetAcadVersionType() != AcadVersionType.Plant)
+                if (EllaVioGV.GetAcadVersionType() != AcadVersionType.PLANT)
                 {
                     IncludeAcad.IsChecked = true;
                 }
@@ -309,7 +309,8 @@ namespace EllaVio.Views
                 ImportingProCombo.Items.Add("Others");
 
                 string sValue = "";
-                GeneralUtils.ReadFromRegistry("Settings", "ExportToRevit", ref sValue);
+                if (GeneralUtils.ReadFromRegistry("Settings", "ExportToRevit", ref sValue))
+                    ExportForRevit.IsChecked = sValue.Equals("YES");
 
                 sValue = "";
                 if (GeneralUtils.ReadFromRegistry("Settings", "ShowColor", ref sValue))
@@ -816,7 +817,7 @@ namespace EllaVio.Views
                 EditOneFieldIFC eOne = new EditOneFieldIFC();
                 eOne.bShowApplyToAll = false;
                 eOne.DlgTitle = "Modify Tab";
-                eOne.LabelName.Text = "New Name";
+                eOne.DlgLabel = "New Name";
                 eOne.Value = _CustomizedProps.Name;
                 eOne.ShowDialog();
 
@@ -1587,7 +1588,7 @@ namespace EllaVio.Views
                     EllaVioGV.ExportLayer = false;
                 }
 
-                if (EllaVioGV.GetAcadVersionType() == AcadVersionType.Plant)
+                if (EllaVioGV.GetAcadVersionType() == AcadVersionType.PLANT)
                 {
                     DoPlant();
                 }
@@ -1908,7 +1909,7 @@ namespace EllaVio.Views
             {
                 PropertyList.Clear();
                 PropertyListFiltered.Clear();
-                if (EllaVioGV.GetAcadVersionType() == AcadVersionType.Plant)
+                if (EllaVioGV.GetAcadVersionType() == AcadVersionType.PLANT)
                 {
                     if (EllaVioGV._PropListData.Count == 0)
                     {

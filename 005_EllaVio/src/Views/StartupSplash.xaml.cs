@@ -389,9 +389,9 @@ namespace EllaVio.Views
         {
             try
             {
-                // Parsed with double.TryParse under the current culture instead of
-                // ConvertToDouble. The value is returned as is, without scaling or rounding.
-                if (double.TryParse(s, out double d2))
+                // Parsed with the invariant culture, like ConvertToDouble. The value is returned as
+                // is, without scaling or rounding.
+                if (double.TryParse(s, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out double d2))
                 {
                     d = d2;
                     return true;
@@ -2047,9 +2047,9 @@ namespace EllaVio.Views
                     StringCollection col0 = cols1[0];
                     StringCollection col1 = cols1[1];
                     // Index 4 of a CYLINDER record is its radius (see AddCylinder). The raw values
-                    // are compared before any scaling.
-                    bool bOk1 = double.TryParse(col0[4], out double outer);
-                    bool bOk2 = double.TryParse(col1[4], out double inner);
+                    // are compared before any scaling, parsed invariant like ConvertToDouble.
+                    bool bOk1 = double.TryParse(col0[4], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out double outer);
+                    bool bOk2 = double.TryParse(col1[4], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out double inner);
 
                     if (col0.Count > 6 && col1.Count > 6 && bOk1 && bOk2)
                     {
@@ -2206,7 +2206,7 @@ namespace EllaVio.Views
                                 // the label below.
                                 icount = 0;
 
-                                if (EllaVioGV.GetAcadVersionType() == AcadVersionType.v20182021)
+                                if (EllaVioGV.GetAcadVersionType() == AcadVersionType.PLANT)
                                 {
                                     // A blank ExtendedType takes the class name, so later type
                                     // tests such as the ELBOW test in AddTorus compare against a
@@ -2484,11 +2484,11 @@ namespace EllaVio.Views
             try
             {
                 IFCoutCommon.IFCVersion version = IFCoutCommon.IFCVersion.IFC4;
-                // Only IFC4Add2TC1 and IFC2x2 map to their own versions. Every other release value
+                // Only IFC2x3 and IFC2x2 map to their own versions. Every other release value
                 // is written as IFC4.
-                if (_releaseVersion == EllaVio.HelperClasses.ReleaseVersion.IFC4Add2TC1)
+                if (_releaseVersion == EllaVio.HelperClasses.ReleaseVersion.IFC2x3)
                 {
-                    version = IFCoutCommon.IFCVersion.IFC4Add2TC1;
+                    version = IFCoutCommon.IFCVersion.IFC2x3;
                 }
                 else
                 {
@@ -2501,7 +2501,7 @@ namespace EllaVio.Views
                 int iCounter = 0;
                 entryPoint.SetNumOFEntities(breps.Count);
                 entryPoint.SetExportLayer(EllaVioGV.ExportLayer);
-                IFCoutCommon.ExportedPropertyMode mode = IFCoutCommon.ExportedPropertyMode.None;
+                IFCoutCommon.ExportedPropertyMode mode = IFCoutCommon.ExportedPropertyMode.Component;
                 // Any mode other than Standard or Tabbed exports no properties.
                 if (EllaVioGV._ExportedPropertyMode == ExportedPropertyMode.Standard)
                 {
@@ -2585,7 +2585,7 @@ namespace EllaVio.Views
                     try
                     {
                         // A brep that fails is skipped but still counts toward progress.
-                        entryPoint.GenerateIFCModel(brep,isquazi);
+                        entryPoint.GenerateIFCModel((IFCoutCommon.BrepSimpleClone)brep,isquazi);
                     }
                     catch { }
                     iCounter += 1;
@@ -2609,6 +2609,88 @@ namespace EllaVio.Views
         }
 
         /// <summary>
+        /// Explodes one Plant part with the DBX. A pipe's solid cylinder records go to DoPipe,
+        /// which splits off the insulation. Otherwise the groups the DBX marks as insulation go to
+        /// AddInsulation; with nested export, a group whose block has an XDATA entry of the part
+        /// (BlockName) becomes its own part (SetNewPart), and the rest become one brep per group
+        /// or one combined brep. Insulation groups are dropped when insulation is off. The XDATA
+        /// entries are used up here, so the part itself is not classed by them.
+        /// </summary>
+        private void ExplodeInDBX(MgExplodedSolids mgExplode, Plant3DPartData plnt, ObjectId id)
+        {
+            StringCollection _subpartNames = new StringCollection();
+            StringCollection _NotVisiblesubpartNames = new StringCollection();
+            _insulationIdices = new List<int>();
+            mgExplode.ExplodeSolid(id, EllaVioCurrentGlobalVars.UnitMultiplier(), plnt.PnPClassName,
+                        GeneralUtils.GetMaxNumber(), EllaVioGV._MinArea,
+                        ref _subpartNames, EllaVioGV.m_bExportMesh, _bIncludeAcadEntities, EllaVioGV.ImportingProgram,
+                        EllaVioGV._ExplodeBlocksCheck, plnt.IsBlock, plnt.Mat.Translation, ref _NotVisiblesubpartNames, EllaVioGV.ExportNestedEntities, EllaVioGV._HatchPatternOptions,
+                        plnt.InsulationDiameter, ref _insulationIdices);
+            List<List<StringCollection>> objData5 = new List<List<StringCollection>>();
+            mgExplode.ConvertFromMgdClass5(ref objData5);
+            List<XDATAList> nested = plnt.XDATAListCol;
+            plnt.XDATAListCol = new List<XDATAList>();
+
+            List<StringCollection> cylinders = new List<StringCollection>();
+            bool bPipe = plnt.ExtendedType.Equals("PIPE", StringComparison.OrdinalIgnoreCase);
+            for (int i = 0; i < objData5.Count; i++)
+            {
+                if (_insulationIdices.Contains(i) && !EllaVioGV.AddInsulation)
+                {
+                    continue;
+                }
+                foreach (StringCollection col in objData5[i])
+                {
+                    if (bPipe && col.Count > 6 && col[0].Equals("CYLINDER") && !col[6].Equals("1"))
+                    {
+                        cylinders.Add(col);
+                    }
+                }
+            }
+            if (cylinders.Count > 0)
+            {
+                icount += cylinders.Count;
+                DoPipe(cylinders, _subpartNames, plnt);
+                return;
+            }
+
+            StringCollection blocks = RemoveAnynumousBlks(_NotVisiblesubpartNames);
+            bool bSplit = EllaVioGV.ExportNestedEntities && nested.Count > 0 && blocks.Count == objData5.Count;
+            List<List<StringCollection>> rest = new List<List<StringCollection>>();
+            int iadded = 0;
+            for (int i = 0; i < objData5.Count; i++)
+            {
+                XDATAList sup = bSplit ? nested.Find(x => x.BlockName.Equals(blocks[i])) : null;
+                if (_insulationIdices.Contains(i))
+                {
+                    if (EllaVioGV.AddInsulation && objData5[i].Count > 0)
+                    {
+                        icount += objData5[i].Count;
+                        AddInsulation(plnt, objData5[i]);
+                    }
+                }
+                else if (sup != null && objData5[i].Count > 0)
+                {
+                    Plant3DPartData subpart = new Plant3DPartData();
+                    SetNewPart(sup, ref subpart, plnt);
+                    AddOneEnt(objData5[i], _subpartNames, subpart, ref icount, id, ref iadded);
+                }
+                else
+                {
+                    rest.Add(objData5[i]);
+                }
+            }
+            if (EllaVioGV.ExportNestedEntities && !bSplit && objData5.Count == _subpartNames.Count)
+            {
+                AddMultipleEnts(rest, _subpartNames, plnt, id, ref iadded);
+            }
+            else
+            {
+                AddCombinedEnts(ref iadded, _subpartNames, plnt, rest, id);
+            }
+        }
+
+        /// <summary>
         /// Adds to shapes.
         /// </summary>
         /// <param name="mgExplode">The mg explode.</param>
@@ -2616,7 +2698,6 @@ namespace EllaVio.Views
         /// <param name="id">The identifier.</param>
         private void AddToShapes(MgExplodedSolids mgExplode, Plant3DPartData plnt, ObjectId id)
         {
-            using (mgExplode)
             {
                 try
                 {
@@ -2638,7 +2719,6 @@ namespace EllaVio.Views
         {
             try
             {
-                using (mgExplode)
                 {
                     bool valu = EllaVioGV.m_bExportMesh;
                     StringCollection _subpartNames = new StringCollection();

@@ -68,7 +68,7 @@ namespace EllaVio.Views
             this.UnitsListBox.Items.Add("Millimeter [mm]");
             this.UnitsListBox.Items.Add("Foot [ft]");
             this.UnitsListBox.Items.Add("Inch [in]");
-            if (EllaVioGV.GetAcadVersionType() != AcadVersionTypes.AutoCAD)
+            if (EllaVioGV.GetAcadVersionType() != AcadVersionType.PLAIN)
             {
                 this.IsMixedUnits.Visibility = System.Windows.Visibility.Collapsed;
             }

@@ -15,6 +15,8 @@ using Newtonsoft.Json;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 
+[assembly: InternalsVisibleTo("IFCout_AS.Tests")]
+
 
 
 

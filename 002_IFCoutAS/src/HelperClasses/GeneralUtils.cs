@@ -135,13 +135,14 @@ namespace IFCout_AS.HelperClasses
         }
         /// <summary>
         /// Shows the units dialog only while units are not yet set; once _bUnitsSet is true it
-        /// returns true without asking. Cancelling the dialog, or any error, gives false.
+        /// returns true without asking, and so does a stored "Do not ask me again" (SetSavedUnits).
+        /// Cancelling the dialog, or any error, gives false.
         /// </summary>
         public static bool SetUnits()
         {
             try
             {
-                if (EllaVioCurrentGlobalVars._bUnitsSet)
+                if (EllaVioCurrentGlobalVars._bUnitsSet || SetSavedUnits())
                     return true;
                 UnitsView view = new UnitsView();
                 view.ShowDialog();
@@ -156,6 +157,25 @@ namespace IFCout_AS.HelperClasses
                 DisplayMessage("Error IFC-15: " + ee.Message);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// With UNITSDONOTASK stored as YES by the units dialog, sets the units it saved: the IFC
+        /// file unit first, since the multiplier depends on it, then the multiplier index. False
+        /// (the dialog is shown) when not stored, or when no positive multiplier results.
+        /// </summary>
+        internal static bool SetSavedUnits()
+        {
+            string sVal = "";
+            if (!ReadFromRegistry("Settings", "UNITSDONOTASK", ref sVal) || !sVal.Equals("YES"))
+                return false;
+            EllaVioCurrentGlobalVars.DonotaskAgain = true;
+            if (ReadFromRegistry("Units", "IFCUnits", ref sVal) && Int32.TryParse(sVal, out int units))
+                EllaVioCurrentGlobalVars._IFCUnits = (IFCUnits)units;
+            if (ReadFromRegistry("Settings", "UNITSMULTIPLIER", ref sVal) && Int32.TryParse(sVal, out int index))
+                EllaVioCurrentGlobalVars.SetUnitMultiplier(index);
+            EllaVioCurrentGlobalVars._bUnitsSet = EllaVioCurrentGlobalVars.UnitMultiplier() > 0;
+            return EllaVioCurrentGlobalVars._bUnitsSet;
         }
 
 
@@ -254,7 +274,7 @@ namespace IFCout_AS.HelperClasses
         }
         /// <summary>
         /// Sets the visibility of just the given ids to bval and commits. Ids that do not open as
-        /// entities are passed over.
+        /// entities, or were erased since they were listed, are passed over.
         /// </summary>
         public static void ShowElements(ObjectIdCollection allids,bool bval)
         {
@@ -263,7 +283,7 @@ namespace IFCout_AS.HelperClasses
             {
                 foreach (ObjectId id in allids)
                 {
-                    Entity ent = acTrans.GetObject(id, OpenMode.ForWrite, false, true) as Entity;
+                    Entity ent = acTrans.GetObject(id, OpenMode.ForWrite, true, true) as Entity;
                     if (ent != null)
                         if (id.IsErased == false && id.IsEffectivelyErased == false)
                         {
@@ -1104,6 +1124,7 @@ namespace IFCout_AS.HelperClasses
                                                     var vpt1 = (pt1 - tor.Center).GetNormal();
                                                     var vpt2 = (pt2 - tor.Center).GetNormal();
                                                     tor.Angle = ds21;
+                                                    brep.AddToToruses(tor);
                                                 }
                                             }
                                         }
@@ -1600,13 +1621,12 @@ namespace IFCout_AS.HelperClasses
         }
 
         /// <summary>
-        /// Parses with the current culture and neither scales nor rounds, unlike ConvertToDouble,
-        /// which uses the invariant culture.
+        /// Parses with the invariant culture, as ConvertToDouble does, but neither scales nor rounds.
         /// </summary>
         private static bool GetAngle(string s, ref double d)
         {
             double x;
-            if (Double.TryParse(s, out x))
+            if (Double.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out x))
             {
                 d = x;
                 return true;
@@ -1747,9 +1767,9 @@ namespace IFCout_AS.HelperClasses
                             continue;
                         brep.iEllipCylinder = iEllipCylinder;
                         brep.entNames = entNames;
-                        AddToAllBreps(stringCollect, ref brep);
-                        // Set on every pass, so brep._plnt refers to plnt once the loop ends.
+                        // Set before parsing: AddTorus reads the part's ExtendedType.
                         brep._plnt = plnt;
+                        AddToAllBreps(stringCollect, ref brep);
                         count += stringCollect.Count;
                     }
                     _AllBreps.Add(brep);
@@ -1974,8 +1994,9 @@ namespace IFCout_AS.HelperClasses
                         pr.ModifiedProperty = p.ModifiedProperty;
                         pr.ClassName = p.ClassName;
                         tp.Add(pr);
-                        // A set with at least one match carries stype as its original name.
-                        tempProps.OrignalName = stype;
+                        // A set with at least one match goes to this entity whatever tag the writer
+                        // gives it: a beam is written as a COLUMN, BRACE ... after its role.
+                        tempProps.OrignalName = "ALL";
                     }
                 }
                 tempProps._PropData = tp;

@@ -26,7 +26,7 @@ namespace IFCout_AS.Models
             propKeys.Add("ProfSectionName"); propKeys.Add("ProfSectionType"); propKeys.Add("ProfName"); propKeys.Add("Runname");
             propKeys.Add("Angle"); propKeys.Add("PaintArea"); propKeys.Add("WeightPerMeter"); propKeys.Add("SysLength"); propKeys.Add("Deviation");
             propValues.Add(ProfSectionName); propValues.Add(ProfSectionType); propValues.Add(ProfName); propValues.Add(Runname); propValues.Add(Angle.ToString());
-            propValues.Add(PaintArea.ToString()); propValues.Add(WeightPerM.ToString()); propValues.Add(LoadNumber); propValues.Add(Deviation.ToString());
+            propValues.Add(PaintArea.ToString()); propValues.Add(WeightPerM.ToString()); propValues.Add(SysLength.ToString()); propValues.Add(Deviation.ToString());
             propDisplayKeys.Add("Profile Section Name"); propDisplayKeys.Add("Profile Section Type"); propDisplayKeys.Add("Profile Name"); propDisplayKeys.Add("Run Name");
             propDisplayKeys.Add("Angle"); propDisplayKeys.Add("Paint Area"); propDisplayKeys.Add("Weight Per Meter"); propDisplayKeys.Add("System Length"); propDisplayKeys.Add("Deviation");
             // Called after this class's nine entries, so the beam fields come first in the lists.
@@ -224,6 +224,10 @@ namespace IFCout_AS.Models
         internal ADSSpecialPart(SpecialPart sppart)
         {
             BlockName = sppart.BlockName; Depth = sppart.Depth; Width = sppart.Width; Length = sppart.Length; PaintArea = sppart.PaintArea; Scale = sppart.Scale; Weight = sppart.Weight;
+            propDisplayKeys.Add("Block Name"); propDisplayKeys.Add("Depth"); propDisplayKeys.Add("Width"); propDisplayKeys.Add("Length"); propDisplayKeys.Add("Paint Area"); propDisplayKeys.Add("Scale"); propDisplayKeys.Add("Weight");
+            propValues.Add(BlockName); propValues.Add(Depth.ToString()); propValues.Add(Width.ToString()); propValues.Add(Length.ToString()); propValues.Add(PaintArea.ToString()); propValues.Add(Scale.ToString()); propValues.Add(Weight.ToString());
+            // Keyed as displayed: the writer names a special part after its "Block Name".
+            propKeys.AddRange(propDisplayKeys);
             SetParentData(sppart);
         }
         internal ADSSpecialPart()

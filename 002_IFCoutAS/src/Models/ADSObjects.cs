@@ -23,14 +23,14 @@ namespace IFCout_AS.Models
     {
         /// <summary>
         /// Adds the named properties the object carries (Material, Coating, Volume, Model Role
-        /// ...) in their order: the name as display key, the name without spaces as key, and the
-        /// value as text ("" when unset).
+        /// ...) in their order: the name as key and display key (the writer reads such names as
+        /// "BOM: Name"), and the value as text ("" when unset).
         /// </summary>
         internal void SetParentData(FilerObject obj)
         {
             foreach (string name in obj.PropertyNames)
             {
-                propKeys.Add(name.Replace(" ", ""));
+                propKeys.Add(name);
                 propValues.Add(obj.GetProperty(name)?.ToString() ?? "");
                 propDisplayKeys.Add(name);
             }
@@ -59,6 +59,5 @@ namespace IFCout_AS.Models
     /// </summary>
     class ADSMainAlias : ADSAtomicObject
     {
-        protected string LoadNumber { get; set; } = "";
     }
 }

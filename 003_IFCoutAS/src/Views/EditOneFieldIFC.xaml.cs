@@ -40,7 +40,7 @@ namespace IFCout_AS.Views
         public EditOneFieldIFC()
         {
             InitializeComponent();
-            this.Icon = (ImageSource)EllaVioGV.GetEmbeddedImage("EllaVio.Image.ifcout.png");
+            this.Icon = (ImageSource)EllaVioGV.GetEmbeddedImage("IFCout_AS.Image.ifcout.png");
             this.OKButton.Content = EllaVioGV.Translate("OK");
             this.Cancel.Content = EllaVioGV.Translate("Cancel");
             StringArray = new List<string>();
@@ -124,7 +124,9 @@ namespace IFCout_AS.Views
             // check below, sees the translated text.
             this.DlgTitle = EllaVioGV.Translate(this.DlgTitle);
             this.Title = this.DlgTitle;
-            LabelName.Text = this.DlgLabel;
+            // Callers set the label through LabelName.Text or DlgLabel; an empty DlgLabel keeps theirs.
+            if (this.DlgLabel.Length > 0)
+                LabelName.Text = this.DlgLabel;
             EditValue.Text = this.Value;
             if (!bShowApplyToAll)
             {

@@ -67,8 +67,8 @@ namespace EllaVio.Views
         private CustomizedProps _CustomizedProps = new CustomizedProps();
         private string _filename = "";
         /// <summary>
-        /// Not changed anywhere in this class. DoPlant writes it under TransparencyValue, next to
-        /// the row index under Transparency.
+        /// The chosen row as a fraction (row 0 "10" is 0.1). DoPlant writes it under
+        /// TransparencyValue, next to the row index under Transparency.
         /// </summary>
         private double transparency = 0.4;
         private string sFullPath = "";
@@ -513,7 +513,7 @@ namespace EllaVio.Views
 
         private void TransparencyBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-
+            transparency = (TransparencyBox.SelectedIndex + 1) / 10.0;
         }
 
         private int AcadColorDialog()

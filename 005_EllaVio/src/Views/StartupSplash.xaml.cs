@@ -2594,11 +2594,12 @@ namespace EllaVio.Views
 
                 try
                 {
-                    // csMessage is set only when CreateTheIFCFile reports success. An empty
-                    // csMessage after the window closes means it did not.
+                    // csMessage and OK are set only when CreateTheIFCFile reports success. An
+                    // empty csMessage after the window closes means it did not.
                     if (entryPoint.CreateTheIFCFile())
                     {
                         csMessage = GeneralUtils.GetUnitsUsed(entryPoint.Count().ToString()) + " \n" + FilePath;
+                        OK = true;
                     }
                 }
                 catch { }

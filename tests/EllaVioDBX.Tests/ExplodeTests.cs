@@ -13,8 +13,8 @@ using Xunit;
 namespace EllaVioDBX.Tests
 {
     /// <summary>Entities exploded by the module and read back by the Advance Steel plug-in's own parser
-    /// (GeneralUtils.AddToAllBreps). That parser has no HATCH branch and builds a torus without adding it,
-    /// so those records are checked in the grammar the parsers read.</summary>
+    /// (GeneralUtils.AddToAllBreps). That parser has no HATCH branch, so those records are checked in the
+    /// grammar the parsers read.</summary>
     public class ExplodeTests
     {
         readonly Database _db = new Database(true, true);
@@ -70,6 +70,7 @@ namespace EllaVioDBX.Tests
             Assert.Equal(3, Assert.Single(b._tesselates)._AllPoints.Single().Count);
             var torus = groups.Single().Single(r => r[0] == "TORUS");
             Assert.Equal(new[] { "TORUS", "0,0,0", "0", "6.2831853072", "10", "1", "0,0,1", "1,0,0", "0", "0" }, torus.Cast<string>());
+            Assert.Equal(10, Assert.Single(b._toruses).MajorRadius);
             Assert.Equal("AcDb3dSolid", Assert.Single(_ent.Cast<string>()));
         }
 

@@ -56,6 +56,10 @@ namespace IFCout_AS.Views
             // holds a stored value.
             ShowColorCheck.IsChecked = EllaVioGV._ShowColor;
             IncludeAcad.IsChecked = EllaVioGV._bIncludeAcadEntities;
+            IncludeBoltHole.IsChecked = EllaVioGV._IncludeBoltHole;
+            TesselateBoltHole.IsChecked = EllaVioGV.TesselateHoles;
+            ExportGRID.IsChecked = EllaVioGV.ExportGRID;
+            ExportWP.IsChecked = EllaVioGV.ExportWP;
 
             // Cleared on every open, before SetInitialProp runs.
             EllaVioGV.SavedCategories.Clear();
@@ -146,8 +150,6 @@ namespace IFCout_AS.Views
                 }
 
                 sVal = "";
-                // ExportGRID uses the same Checked/Unchecked handlers as IncludeBoltHole, so a
-                // stored YES here also enables TesselateBoltHole.
                 if (GeneralUtils.ReadFromRegistry("Settings", "ExportGRID", ref sVal))
                 {
 

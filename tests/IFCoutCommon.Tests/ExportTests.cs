@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using IFCoutCommon;
-using Microsoft.Win32;
 using Xunit;
 
 // The language tests share the cache file and the registry.
@@ -177,8 +176,15 @@ public class ExportTests
         string cache = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "CyleNor");
         Directory.CreateDirectory(cache);
         File.WriteAllLines(Path.Combine(cache, "LanguageUpdate.txt"), new[] { "de", "Export]!![Exportieren" });
-        Registry.SetValue(@"HKEY_CURRENT_USER\SOFTWARE\VELRENIA Software Solutions LLC\VELRENIALanguages\Settings\Language", "Key", "de");
-
-        Assert.Equal("Exportieren", new EntryPoint().Translate("Export"));
+        EllaVioGV.WriteToRegistry("Language", "Key", "de");
+        try
+        {
+            Assert.Equal("Exportieren", new EntryPoint().Translate("Export"));
+        }
+        finally
+        {
+            EllaVioGV.DeleteRegistry("Language");
+            EllaVioGV.bTranslate = false;
+        }
     }
 }

@@ -60,7 +60,8 @@ namespace EllaVioDBX.ExplodedSolids
         /// entity; a block reference (or an entity made of parts) gives one group of all its parts, or, with
         /// exportNested, one group per part (per nested block unless explodeBlocks goes down to every entity).
         /// entNames gets each group's class name, subNames the block name of each group inside a block.
-        /// maxFaces (above 0) caps the faces written, faces under minArea are left out, other faces are
+        /// maxFaces (above 0) caps the faces written, slivers (faces under minArea millionths of their solid's whole
+        /// area, in any drawing unit) are left out, other faces are
         /// tessellated only with exportMesh; without includeAcad the curves, texts and hatches inside blocks and
         /// parts are left out. hatchOptions: -1 all pattern lines, 0 none, 10..100 that share of them. isBlock
         /// moves the entity by translation first. With an insulationDiameter above 0 each solid's cylinders and
@@ -161,9 +162,10 @@ namespace EllaVioDBX.ExplodedSolids
             switch (e)
             {
                 case Solid3d s:
+                    double area = s.Faces.Sum(x => x.GetArea());
                     foreach (var f in s.Faces)
                     {
-                        if ((_maxFaces > 0 && _faces >= _maxFaces) || f.GetArea() < _minArea || (f.Kind == SurfaceKind.Other && (!_mesh || f.Mesh.Count == 0)) || (f.Kind == SurfaceKind.Plane && (f.Loops.Count == 0 || f.Loops[0].Count < 3)))
+                        if ((_maxFaces > 0 && _faces >= _maxFaces) || f.GetArea() < _minArea * 1e-6 * area || (f.Kind == SurfaceKind.Other && (!_mesh || f.Mesh.Count == 0)) || (f.Kind == SurfaceKind.Plane && (f.Loops.Count == 0 || f.Loops[0].Count < 3)))
                             continue;
                         _faces++;
                         r.Add(Face(f));

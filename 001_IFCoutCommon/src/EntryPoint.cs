@@ -85,7 +85,7 @@ namespace IFCoutCommon
         /// <summary>
         /// Any release other than the three mapped here keeps the default IFC4X3.
         /// </summary>
-        public EntryPoint(int imode, string sFile, IFCVersion release, bool bShowColor)
+        public EntryPoint(int imode, string sFile, IFCVersion release, bool bShowColor, IFCUnits units = IFCUnits.Millimetre)
         {
             if (release == IFCVersion.IFC2x3)
                 _ReleaseVersion = GeometryGym.Ifc.ReleaseVersion.IFC2X3;
@@ -102,7 +102,7 @@ namespace IFCoutCommon
             // the mode helpers exist for later calls.
             _IFCGenerator.SetFilePath(_sFile);
 
-            _IFCGenerator.Set(_imode, _ReleaseVersion, _sFile, _bShowColor);
+            _IFCGenerator.Set(_imode, _ReleaseVersion, _sFile, _bShowColor, units);
         }
 
         string _IsPointInBoundary = "";

@@ -451,18 +451,18 @@ namespace IFCoutCommon
         /// Mode 0 creates only IfcUtils and any other mode only IfcUtils_ADVS; the other helper
         /// keeps whatever value it had.
         /// </summary>
-        internal void Set(int imode, ReleaseVersion release, string sFile, bool bShowColor)
+        internal void Set(int imode, ReleaseVersion release, string sFile, bool bShowColor, IFCUnits units)
         {
             _imode = imode;
             _sFile = sFile;
             _ReleaseVersion = release;
             if(_imode == 0)
             {
-                _IfcUtils = new IfcUtils(_ReleaseVersion, _sFile, bShowColor);
+                _IfcUtils = new IfcUtils(_ReleaseVersion, _sFile, bShowColor, units);
             }
             else
             {
-                _IfcUtils_ADVS = new IfcUtils_ADVS(_ReleaseVersion, _sFile, bShowColor);
+                _IfcUtils_ADVS = new IfcUtils_ADVS(_ReleaseVersion, _sFile, bShowColor, units);
             }
         }
         /// <summary>

@@ -59,8 +59,9 @@ namespace IFCoutCommon
         /// Sets up one model database, building and project per output file. Every part exported
         /// later hangs off the building created here.
         /// </summary>
-        internal IfcUtils(ReleaseVersion release, string _sFile, bool bShowColor)
+        internal IfcUtils(ReleaseVersion release, string _sFile, bool bShowColor, IFCUnits units)
         {
+            _IFCUnits = units;
             m_bShowColor = bShowColor;
             _ReleaseVersion = release;
             _iCounter = 0;

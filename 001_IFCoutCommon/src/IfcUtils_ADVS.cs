@@ -25,8 +25,9 @@ namespace IFCoutCommon
         /// Sets up the database, building and project once per output file. The file name without
         /// its extension names both the building and the project.
         /// </summary>
-        internal IfcUtils_ADVS(ReleaseVersion release, string _sFile, bool bShowColor)
+        internal IfcUtils_ADVS(ReleaseVersion release, string _sFile, bool bShowColor, IFCUnits units)
         {
+            _IFCUnits = units;
             m_bShowColor = bShowColor;
             _ReleaseVersion = release;
             _iCounter = 0;

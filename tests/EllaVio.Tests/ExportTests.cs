@@ -131,7 +131,7 @@ TEXT at=0,2600,0 height=100 text=T-1
     string Write(List<BrepSimpleClone> breps)
     {
         string file = Path.Combine(_dir, "out.ifc");
-        var ep = new IFC.EntryPoint(0, file, IFC.IFCVersion.IFC4, EllaVioGV.m_bShowColor);
+        var ep = new IFC.EntryPoint(0, file, IFC.IFCVersion.IFC4, EllaVioGV.m_bShowColor, (IFC.IFCUnits)EllaVioCurrentGlobalVars._IFCUnits);
         ep.SetNumOFEntities(breps.Count);
         ep.SetExportLayer(EllaVioGV.ExportLayer);
         ep.SetExportedPropertyMode(IFC.ExportedPropertyMode.Component);
@@ -277,5 +277,23 @@ TEXT at=0,2600,0 height=100 text=T-1
 
         GeneralUtils.SelectAllAcad(false);
         Assert.Equal(lines, Explode(Parts).Sum(b => b._curves.Count));
+    }
+    [Fact]
+    public void TheChosenIfcUnitIsDeclaredAndScalesTheCoordinatesAndAMetreBoxStays()
+    {
+        Product(Plant3D);
+        EllaVioCurrentGlobalVars._IFCUnits = IFCUnits.Metre;
+        EllaVioCurrentGlobalVars.SetUnitMultiplier(2);
+        Application.DocumentManager.Open(Save("a.dwg", Drawing));
+        GeneralUtils.SelectAll(false);
+        string ifc = Write(Explode(Parts));
+        Assert.Contains("IFCSIUNIT(*,.LENGTHUNIT.,$,.METRE.)", ifc);
+        Assert.Matches(@"=IFCSWEPTDISKSOLID\(#\d+,0\.057,", ifc);
+
+        Application.DocumentManager.CloseAll();
+        EllaVioCurrentGlobalVars.SetUnitMultiplier(0);
+        Application.DocumentManager.Open(Save("m.dwg", "ENTITY class=AcPpDb3dEquipment PnPClassName=Pump {\n  SOLID box=1,0.5,0.25\n}\n"));
+        GeneralUtils.SelectAll(false);
+        Assert.Equal(6, Regex.Matches(Write(Explode(Parts)), @"=IFCFACE\(").Count);
     }
 }

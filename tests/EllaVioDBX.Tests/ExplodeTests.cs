@@ -143,16 +143,17 @@ namespace EllaVioDBX.Tests
         }
 
         [Fact]
-        public void FacesPastTheMaximumUnderTheMinimumAreaOrMeshesNotAskedForAreLeftOut()
+        public void FacesPastTheMaximumSliversOrMeshesNotAskedForAreLeftOut()
         {
             var s = new Solid3d();
-            s.CreateBox(10, 10, 1);
+            s.CreateBox(1, 0.5, 0.25);
             s.Faces.Add(new Face(SurfaceKind.Other));
             s.Faces.Last().Mesh.Add(new[] { P(0, 0), P(1, 0), P(0, 1) });
+            s.Faces.Add(Face.Planar(P(0, 0), P(1, 0), P(1, 1e-7)));
             var id = Add(s);
-            Assert.Equal(7, Explode(id).Single().Count);
+            Assert.Equal(8, Explode(id).Single().Count);
             Assert.Equal(2, Explode(id, maxFaces: 2).Single().Count);
-            Assert.Equal(2, Explode(id, minArea: 50, mesh: false).Single().Count);
+            Assert.Equal(6, Explode(id, minArea: 5, mesh: false).Single().Count);
         }
 
         [Fact]

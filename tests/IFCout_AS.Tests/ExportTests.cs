@@ -243,4 +243,25 @@ public class ExportTests : IDisposable
             Thread.CurrentThread.CurrentCulture = culture;
         }
     }
+    [Fact]
+    public void TheChosenIfcUnitIsDeclaredAndScalesEveryCoordinateAndAMetreBoxStays()
+    {
+        Drawing();
+        EllaVioCurrentGlobalVars._IFCUnits = IFCUnits.Metre;
+        EllaVioCurrentGlobalVars.SetUnitMultiplier(2);
+        string ifc = Write(Collect());
+        Assert.Contains("IFCSIUNIT(*,.LENGTHUNIT.,$,.METRE.)", ifc);
+        // the plate's body corner (400,400,220), its hole (22 across) and the grid's axis A (6000 long)
+        Assert.Contains("IFCCARTESIANPOINT((0.4,0.4,0.22))", ifc);
+        Assert.Matches(@"=IFCSWEPTDISKSOLID\(#\d+,0\.011,", ifc);
+        Assert.Contains("IFCCARTESIANPOINTLIST2D(((0.,0.),(6.,0.)))", ifc);
+
+        Acad.DocumentManager.CloseAll();
+        DatabaseManager.Clear();
+        var box = new Solid3d();
+        box.CreateBox(1, 0.5, 0.25);
+        Acad.DocumentManager.Open(null).Database.ModelSpaceRecord.AppendEntity(box);
+        EllaVioCurrentGlobalVars.SetUnitMultiplier(0);
+        Assert.Equal(6, Regex.Matches(Write(Collect()), @"=IFCFACE\(").Count);
+    }
 }

@@ -56,7 +56,7 @@ namespace IFCout_AS.HelperClasses
                 SetHoles(part, ref plnt);
                 // No body leaves modelbodies null, so the part (a weld, say) is still written.
                 if (part.Bodies.Count > 0)
-                    plnt.modelbodies = part.Bodies.Select(b => new ModelBody { vertices = b.Vertices, faces = b.Faces }).ToList();
+                    plnt.modelbodies = part.Bodies.Select(b => new ModelBody { vertices = b.Vertices.Select(MultBy).ToArray(), faces = b.Faces }).ToList();
                 return true;
             }
             catch
@@ -67,7 +67,15 @@ namespace IFCout_AS.HelperClasses
 
         private static Feature GridLine(Autodesk.AdvanceSteel.Geometry.Curve3d axis, string tag)
         {
-            return new Feature { Tag1 = tag, StartPt = axis.StartPoint, EndPt = axis.EndPoint };
+            return new Feature { Tag1 = tag, StartPt = MultBy(axis.StartPoint), EndPt = MultBy(axis.EndPoint) };
+        }
+
+        /// <summary>
+        /// Scales an Advance Steel point through MultBy, as the parsers scale plain entities.
+        /// </summary>
+        private static Autodesk.AdvanceSteel.Geometry.Point3d MultBy(Autodesk.AdvanceSteel.Geometry.Point3d p)
+        {
+            return new Autodesk.AdvanceSteel.Geometry.Point3d(MultBy(p.x), MultBy(p.y), MultBy(p.z));
         }
 
         /// <summary>

@@ -529,8 +529,8 @@ namespace IFCout_AS.HelperClasses
                                 ConnectionHoleFeature fea = (Autodesk.AdvanceSteel.Connection.ConnectionHoleFeature)feat;
                                 var patternCenter = fea.GetPatternCenter();
                                 var featureCenter = fea.GetCenterPoint();
-                                var diam = fea.Hole.Diameter;
-                                var depth = fea.Depth;
+                                var diam = MultBy(fea.Hole.Diameter);
+                                var depth = MultBy(fea.Depth);
 
                                 // Only holes named "Hole" or "Slotted" produce features; other
                                 // hole kinds are skipped.
@@ -548,7 +548,7 @@ namespace IFCout_AS.HelperClasses
 
                                         Feature f = new Feature();
                                         f.IsHole = true;
-                                        f.Center = orign[j];
+                                        f.Center = MultBy(orign[j]);
                                         f.HoleDepthOrYDist = depth;
                                         f.HoleDimOrXDist = diam;
                                         var axis = fea.GetTopDirection();
@@ -577,8 +577,8 @@ namespace IFCout_AS.HelperClasses
                                 var fillet = (Autodesk.AdvanceSteel.Modelling.PlateFeatWeldFillet)feat;
                                 Feature f = new Feature();
                                 f.IsHole = false;
-                                f.HoleDepthOrYDist = fillet.DistanceOnY;
-                                f.HoleDimOrXDist = fillet.DistanceOnX;
+                                f.HoleDepthOrYDist = MultBy(fillet.DistanceOnY);
+                                f.HoleDimOrXDist = MultBy(fillet.DistanceOnX);
 
                                 // Fillet types other than these three leave f.type at its default.
                                 if (fillet.FilletType == Autodesk.AdvanceSteel.CADAccess.FilerObject.eFilletTypes.kFilletStraight)
@@ -596,7 +596,7 @@ namespace IFCout_AS.HelperClasses
                                 f.FeaturesPts = new List<Autodesk.AdvanceSteel.Geometry.Point3d>();
                                 foreach (Autodesk.AdvanceSteel.Geometry.Point3d pt in fillet.ContextPolygon.Vertices)
                                 {
-                                    f.FeaturesPts.Add(pt);
+                                    f.FeaturesPts.Add(MultBy(pt));
                                 }
                                 // The fillet normal comes from the plane through the first three
                                 // polygon vertices. With two or fewer vertices, Normal stays at
@@ -2026,7 +2026,7 @@ namespace IFCout_AS.HelperClasses
             {
                 rele = IFCoutCommon.IFCVersion.IFC2x2;
             }
-            IfcUtils.EntryPoint _IfcUtils = new IfcUtils.EntryPoint(1, _filename, rele, EllaVioGV._ShowColor);
+            IfcUtils.EntryPoint _IfcUtils = new IfcUtils.EntryPoint(1, _filename, rele, EllaVioGV._ShowColor, (IfcUtils.IFCUnits)EllaVioCurrentGlobalVars._IFCUnits);
             _IfcUtils.SetNumOFEntities(_AllBreps.Count);
             _IfcUtils.SetExportLayer(false);
             _IfcUtils.SetExportWithValueOnly(EllaVioGV.ExportPropWithValues);

@@ -2497,7 +2497,7 @@ namespace EllaVio.Views
                         version = IFCoutCommon.IFCVersion.IFC2x2;
                     }
                 }
-                IFCoutCommon.EntryPoint entryPoint = new IFCoutCommon.EntryPoint(0, FilePath, version, EllaVioGV.m_bShowColor);
+                IFCoutCommon.EntryPoint entryPoint = new IFCoutCommon.EntryPoint(0, FilePath, version, EllaVioGV.m_bShowColor, (IFCoutCommon.IFCUnits)EllaVioCurrentGlobalVars._IFCUnits);
                 int iCounter = 0;
                 entryPoint.SetNumOFEntities(breps.Count);
                 entryPoint.SetExportLayer(EllaVioGV.ExportLayer);

@@ -627,8 +627,8 @@ namespace IFCoutCommon
 
                 IfcVertexPoint v1 = new IfcVertexPoint(sp);
                 IfcVertexPoint v2 = new IfcVertexPoint(ep);
-                // The knot type is always UNSPECIFIED, whatever the source curve.
-                IfcBSplineCurveWithKnots bs = new IfcBSplineCurveWithKnots(degree, controlpts, Multiplicites, uniquekNots, IfcKnotType.UNSPECIFIED);
+                // The knot type is always PIECEWISE_BEZIER_KNOTS, whatever the source curve.
+                IfcBSplineCurveWithKnots bs = new IfcBSplineCurveWithKnots(degree, controlpts, Multiplicites, uniquekNots, IfcKnotType.PIECEWISE_BEZIER_KNOTS);
                 // shaprep keeps the value Curve3D after this method returns.
                 shaprep = ShapeRepresentationType.Curve3D;
                 AddShape(bs, "Curve3D");
@@ -718,9 +718,9 @@ namespace IFCoutCommon
         }
 
         /// <summary>
-        /// Only cones with |Length| above 1 give a solid; shorter ones return null. The two-point
-        /// profile pt1 to pt4 is revolved about conebase, with AxisOfSymmetry passed as xaxis and
-        /// ReferenceAxis as zaxis.
+        /// Only cones with |Length| above 1 give a solid; shorter ones return null. The closed
+        /// profile origin, pt1, pt3, pt4 (X along the axis, Y the radius) is revolved about conebase,
+        /// with AxisOfSymmetry passed as xaxis and ReferenceAxis as zaxis.
         /// </summary>
         protected  IfcRevolvedAreaSolid CreateCone(IFCCone cy)
         {

@@ -24,7 +24,8 @@ namespace IFCoutCommon
     {
         IFC2x3 = 0,
         IFC4 = 1,
-        IFC2x2 = 2
+        IFC2x2 = 2,
+        IFC4X3 = 3
     };
 
     public enum SurfaceType

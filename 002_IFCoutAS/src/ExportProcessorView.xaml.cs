@@ -97,8 +97,8 @@ namespace IFCout_AS
 
         private bool GenerateIFC(bool isQuazi)
         {
-            // IFC4 is the default. Only the IFC2x3 and IFC2x2 settings choose another schema.
-            IFCoutCommon.IFCVersion iFCVersion = IFCoutCommon.IFCVersion.IFC4;
+            // IFC4X3 is the default. Only the IFC2x3 and IFC2x2 settings choose another schema.
+            IFCoutCommon.IFCVersion iFCVersion = IFCoutCommon.IFCVersion.IFC4X3;
             if (EllaVioGV._ReleaseVersion == ReleaseVersion.IFC2x3)
                 iFCVersion = IFCoutCommon.IFCVersion.IFC2x3;
             else if (EllaVioGV._ReleaseVersion == ReleaseVersion.IFC2x2)

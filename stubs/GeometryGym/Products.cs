@@ -9,7 +9,7 @@ namespace GeometryGym.Ifc
     public enum ShapeRepresentationType { Curve3D, GeometricCurveSet, Tessellation, Text }
     public enum IfcBooleanOperator { UNION, DIFFERENCE }
     public enum IfcBoxAlignment { BOTTOM_LEFT }
-    public enum IfcKnotType { UNSPECIFIED }
+    public enum IfcKnotType { PIECEWISE_BEZIER_KNOTS }
     public enum IfcProfileTypeEnum { AREA }
     public enum IfcTextPath { LEFT }
     public enum IfcTrimmingPreference { CARTESIAN, PARAMETER }

@@ -118,5 +118,7 @@ namespace Autodesk.ProcessPower.PlantInstance
     {
         /// <summary>The open Plant project (set by the host); null when none is open.</summary>
         public static ProjectManager.PlantProject CurrentProject { get; set; }
+        /// <summary>The current project's part of that name, or null.</summary>
+        public static ProjectManager.Project ProjectPart(string name) => CurrentProject.ProjectParts[name];
     }
 }

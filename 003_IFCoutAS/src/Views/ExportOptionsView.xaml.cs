@@ -18,6 +18,7 @@ namespace IFCout_AS.Views
     /// </summary>
     public partial class ExportOptionsView : Window
     {
+        public ObservableCollection<PropertyTree> PropertyTreeElements { get; set; }
         private bool _isquazi;
         /// <summary>
         /// isquazi is passed unchanged to GenerateIFC.

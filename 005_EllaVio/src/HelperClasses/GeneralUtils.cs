@@ -1978,6 +1978,7 @@ namespace EllaVio.HelperClasses
                 if (dlm == null) return;
 
                 var activeProject = PlantApplication.CurrentProject.ProjectParts["Piping"];
+                PlantApplication.ProjectPart("Piping");
                 var db = dlm.GetPnPDatabase();
                 var uniquedata = new PropDataUinq();
                 SetSubTableData("PipeRunComponent", ref uniquedata, ref PropsColDef, db);

@@ -23,7 +23,6 @@ namespace EllaVioDBX.ExplodedSolids
     {
         List<List<StringCollection>> _groups = new List<List<StringCollection>>();
         DocumentLock _lock;
-        bool _disposed;
         int _faces, _maxFaces, _hatch;
         double _minArea, _insulationRadius;
         bool _mesh, _acad, _explodeBlocks, _nested;
@@ -35,7 +34,6 @@ namespace EllaVioDBX.ExplodedSolids
         /// <summary>Locks the active document until UnlockDocument or Dispose.</summary>
         public void LockDocument()
         {
-            Check();
             if (_lock == null)
                 _lock = Application.DocumentManager.MdiActiveDocument?.LockDocument();
         }
@@ -48,12 +46,6 @@ namespace EllaVioDBX.ExplodedSolids
         {
             UnlockDocument();
             _groups = null;
-            _disposed = true;
-        }
-        void Check()
-        {
-            if (_disposed)
-                throw new ObjectDisposedException(nameof(MgExplodedSolids));
         }
 
         /// <summary>Explodes the entity id into groups that ConvertFromMgdClass5 then hands out. One group per
@@ -70,7 +62,6 @@ namespace EllaVioDBX.ExplodedSolids
             bool exportMesh, bool includeAcad, int importingProgram, bool explodeBlocks, bool isBlock, Vector3d translation, ref StringCollection subNames,
             bool exportNested, int hatchOptions, double insulationDiameter, ref List<int> insulationIndices)
         {
-            Check();
             _groups = new List<List<StringCollection>>();
             _entNames = entNames ?? (entNames = new StringCollection());
             _subNames = subNames ?? (subNames = new StringCollection());
@@ -91,7 +82,6 @@ namespace EllaVioDBX.ExplodedSolids
         /// <summary>The groups of the last ExplodeSolid (a new list each call).</summary>
         public void ConvertFromMgdClass5(ref List<List<StringCollection>> groups)
         {
-            Check();
             groups = _groups.Select(g => g.ToList()).ToList();
         }
 

@@ -1,24 +1,26 @@
 // Stand-in for Autodesk.AdvanceSteel.Geometry (the Advance Steel API's own points, vectors and
 // curves, lower-case x/y/z): the members IFCout_AS calls, with real vector arithmetic.
-using System;
 using System.Linq;
 
 namespace Autodesk.AdvanceSteel.Geometry
 {
-    public class Point3d
+    /// <summary>The coordinates Point3d and Vector3d share.</summary>
+    public abstract class Xyz
     {
         public double x { get; set; }
         public double y { get; set; }
         public double z { get; set; }
 
-        public Point3d()
-        {
-        }
-
-        public Point3d(double x, double y, double z)
+        protected Xyz(double x, double y, double z)
         {
             this.x = x; this.y = y; this.z = z;
         }
+    }
+
+    public class Point3d : Xyz
+    {
+        public Point3d() : base(0, 0, 0) { }
+        public Point3d(double x, double y, double z) : base(x, y, z) { }
 
         public double DistanceTo(Point3d p)
         {
@@ -30,48 +32,28 @@ namespace Autodesk.AdvanceSteel.Geometry
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.x - b.x, a.y - b.y, a.z - b.z);
     }
 
-    public class Vector3d
+    public class Vector3d : Xyz
     {
-        public double x { get; set; }
-        public double y { get; set; }
-        public double z { get; set; }
-
-        public Vector3d()
-        {
-        }
-
-        public Vector3d(double x, double y, double z)
-        {
-            this.x = x; this.y = y; this.z = z;
-        }
+        public Vector3d() : base(0, 0, 0) { }
+        public Vector3d(double x, double y, double z) : base(x, y, z) { }
 
         // New instances each time: the coordinates are settable.
         public static Vector3d kXAxis => new Vector3d(1, 0, 0);
         public static Vector3d kYAxis => new Vector3d(0, 1, 0);
         public static Vector3d kZAxis => new Vector3d(0, 0, 1);
 
-        public double GetLength()
-        {
-            return Math.Sqrt(x * x + y * y + z * z);
-        }
+        // The maths is the AutoCAD stand-in's.
+        Autodesk.AutoCAD.Geometry.Vector3d Acad => new Autodesk.AutoCAD.Geometry.Vector3d(x, y, z);
+        static Vector3d Of(Autodesk.AutoCAD.Geometry.Vector3d v) => new Vector3d(v.X, v.Y, v.Z);
+
+        public double GetLength() => Acad.Length;
 
         /// <summary>Unit vector; a zero vector stays zero (no exception).</summary>
-        public Vector3d GetNormal()
-        {
-            double l = GetLength();
-            return l == 0 ? new Vector3d() : this * (1 / l);
-        }
+        public Vector3d GetNormal() => Of(Acad.GetNormal());
 
-        public double DotProduct(Vector3d v) => x * v.x + y * v.y + z * v.z;
+        public Vector3d CrossProduct(Vector3d v) => Of(Acad.CrossProduct(v.Acad));
 
-        public Vector3d CrossProduct(Vector3d v) => new Vector3d(y * v.z - z * v.y, z * v.x - x * v.z, x * v.y - y * v.x);
-
-        /// <summary>Same or opposite direction; false when either vector is zero.</summary>
-        public bool IsParallelTo(Vector3d v)
-        {
-            double l = GetLength() * v.GetLength();
-            return l > 0 && CrossProduct(v).GetLength() <= 1e-9 * l;
-        }
+        public bool IsParallelTo(Vector3d v) => Acad.IsParallelTo(v.Acad);
 
         public static Vector3d operator *(Vector3d v, double d) => new Vector3d(v.x * d, v.y * d, v.z * d);
         public static Vector3d operator *(double d, Vector3d v) => v * d;

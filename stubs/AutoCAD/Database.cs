@@ -266,7 +266,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         bool _done;
         internal Transaction(TransactionManager tm) { _tm = tm; }
         public TransactionManager TransactionManager => _tm;
-        public bool IsDisposed => _done;
 
         internal static DBObject Open(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer, Transaction tr)
         {
@@ -362,11 +361,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (!_states.TryGetValue(name, out var s))
                 throw new Runtime.AcadException(ErrorStatus.KeyNotFound, name);
-            File.WriteAllLines(ToLocalPath(fileName), new[] { "LAYERSTATE\t" + name + "\t" + (int)s.Mask }.Concat(s.Layers.Select(l => string.Join("\t", l))));
+            File.WriteAllLines(global::AutoCAD.StandIn.DrawingFile.LocalPath(fileName), new[] { "LAYERSTATE\t" + name + "\t" + (int)s.Mask }.Concat(s.Layers.Select(l => string.Join("\t", l))));
         }
         public void ImportLayerState(string fileName)
         {
-            var lines = File.ReadAllLines(ToLocalPath(fileName));
+            var lines = File.ReadAllLines(global::AutoCAD.StandIn.DrawingFile.LocalPath(fileName));
             State s = null;
             foreach (var f in lines.Select(l => l.Split('\t')))
             {
@@ -379,7 +378,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
         IEnumerable<LayerTableRecord> Records() => _db.LayerTable.Select(i => i.Object as LayerTableRecord).Where(r => r != null);
-        internal static string ToLocalPath(string p) => Path.DirectorySeparatorChar == '/' ? p.Replace('\\', '/') : p;
     }
 
     public enum XrefStatus { NotAnXref = 0, Resolved = 1, Unloaded = 2, Unreferenced = 3, FileNotFound = 4, Unresolved = 5 }
@@ -440,7 +438,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>Reads a drawing in the stand-in's text format (see AutoCAD.StandIn.DrawingFile).</summary>
         public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password)
         {
-            var path = LayerStateManager.ToLocalPath(fileName);
+            var path = global::AutoCAD.StandIn.DrawingFile.LocalPath(fileName);
             if (!File.Exists(path))
                 throw new Runtime.AcadException(ErrorStatus.FileNotFound, fileName);
             if (BlockTableId.IsNull)

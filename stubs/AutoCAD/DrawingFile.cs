@@ -51,6 +51,9 @@ namespace AutoCAD.StandIn
     {
         static readonly string[] Common = { "layer", "color", "visible", "id" };
 
+        /// <summary>A path as the plug-ins write it (with "\\"), as this machine reads it.</summary>
+        public static string LocalPath(string p) => Path.DirectorySeparatorChar == '/' ? p.Replace('\\', '/') : p;
+
         public static void Read(Database db, string path)
         {
             var stack = new Stack<object>();

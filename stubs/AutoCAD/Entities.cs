@@ -163,8 +163,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             _bulges.Insert(index, bulge);
         }
         public Point3d GetPoint3dAt(int index) => _pts[index];
-        public Point2d GetPoint2dAt(int index) { var p = ToPlane(_pts[index]); return new Point2d(p.X, p.Y); }
-        public double GetBulgeAt(int index) => _bulges[index];
         public int NumberOfSegments => _closed ? _pts.Count : Math.Max(0, _pts.Count - 1);
         /// <summary>The arc of segment index, or null when the segment is straight.</summary>
         public CircularArc3d GetArcSegmentAt(int index)

@@ -13,6 +13,13 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y { get; }
     }
 
+    /// <summary>What Point3d and Vector3d share: the hash and the text of their coordinates.</summary>
+    static class Xyz
+    {
+        internal static int Hash(double x, double y, double z) => x.GetHashCode() ^ (y.GetHashCode() * 31) ^ (z.GetHashCode() * 17);
+        internal static string Text(double x, double y, double z) => "(" + x.ToString(CultureInfo.InvariantCulture) + "," + y.ToString(CultureInfo.InvariantCulture) + "," + z.ToString(CultureInfo.InvariantCulture) + ")";
+    }
+
     public struct Point3d
     {
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
@@ -30,8 +37,8 @@ namespace Autodesk.AutoCAD.Geometry
         public static bool operator ==(Point3d a, Point3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Point3d a, Point3d b) => !(a == b);
         public override bool Equals(object o) => o is Point3d p && p == this;
-        public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 31) ^ (Z.GetHashCode() * 17);
-        public override string ToString() => "(" + X.ToString(CultureInfo.InvariantCulture) + "," + Y.ToString(CultureInfo.InvariantCulture) + "," + Z.ToString(CultureInfo.InvariantCulture) + ")";
+        public override int GetHashCode() => Xyz.Hash(X, Y, Z);
+        public override string ToString() => Xyz.Text(X, Y, Z);
     }
 
     public struct Vector3d
@@ -50,7 +57,8 @@ namespace Autodesk.AutoCAD.Geometry
         public double GetAngleTo(Vector3d v) { var d = Length * v.Length; return d == 0 ? 0 : Math.Acos(Math.Max(-1, Math.Min(1, DotProduct(v) / d))); }
         /// <summary>Angle from this vector to v, measured counter-clockwise about reference (0..2π).</summary>
         public double GetAngleTo(Vector3d v, Vector3d reference) { var a = GetAngleTo(v); return CrossProduct(v).DotProduct(reference) < 0 ? 2 * Math.PI - a : a; }
-        public bool IsParallelTo(Vector3d v) => GetNormal().CrossProduct(v.GetNormal()).Length <= 1e-9;
+        /// <summary>Same or opposite direction; false when either vector is zero.</summary>
+        public bool IsParallelTo(Vector3d v) => Length > 0 && v.Length > 0 && GetNormal().CrossProduct(v.GetNormal()).Length <= 1e-9;
         /// <summary>The AutoCAD arbitrary-axis rule: the X direction of the plane whose normal this is.</summary>
         public Vector3d GetPerpendicularVector()
         {
@@ -69,8 +77,8 @@ namespace Autodesk.AutoCAD.Geometry
         public static bool operator ==(Vector3d a, Vector3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Vector3d a, Vector3d b) => !(a == b);
         public override bool Equals(object o) => o is Vector3d v && v == this;
-        public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 31) ^ (Z.GetHashCode() * 17);
-        public override string ToString() => "(" + X.ToString(CultureInfo.InvariantCulture) + "," + Y.ToString(CultureInfo.InvariantCulture) + "," + Z.ToString(CultureInfo.InvariantCulture) + ")";
+        public override int GetHashCode() => Xyz.Hash(X, Y, Z);
+        public override string ToString() => Xyz.Text(X, Y, Z);
     }
 
     public struct Scale3d
@@ -92,7 +100,6 @@ namespace Autodesk.AutoCAD.Geometry
         public static Matrix3d Identity => new Matrix3d(new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 });
         public Vector3d Translation => new Vector3d(M[3], M[7], M[11]);
         public static Matrix3d Displacement(Vector3d v) => new Matrix3d(new double[] { 1, 0, 0, v.X, 0, 1, 0, v.Y, 0, 0, 1, v.Z, 0, 0, 0, 1 });
-        public static Matrix3d Scaling(double s, Point3d c) => new Matrix3d(new double[] { s, 0, 0, c.X * (1 - s), 0, s, 0, c.Y * (1 - s), 0, 0, s, c.Z * (1 - s), 0, 0, 0, 1 });
         public static Matrix3d Rotation(double a, Vector3d axis, Point3d c)
         {
             var n = axis.GetNormal(); double x = n.X, y = n.Y, z = n.Z, co = Math.Cos(a), s = Math.Sin(a), t = 1 - co;

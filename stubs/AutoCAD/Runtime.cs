@@ -87,7 +87,7 @@ namespace Autodesk.AutoCAD.Runtime
         }
         public bool LoadModule(string fileName, bool printit, bool asCmd)
         {
-            var path = fileName.Replace('\\', Path.DirectorySeparatorChar);
+            var path = global::AutoCAD.StandIn.DrawingFile.LocalPath(fileName);
             if (!File.Exists(path))
                 throw new AcadException(ErrorStatus.FileNotFound, fileName);
             try { System.Reflection.Assembly.LoadFrom(path); }

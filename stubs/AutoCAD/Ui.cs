@@ -13,11 +13,7 @@ namespace Autodesk.AutoCAD.Windows
 
     public class PalettePersistEventArgs : EventArgs { }
     public delegate void PalettePersistEventHandler(object sender, PalettePersistEventArgs e);
-    public class PaletteActivatedEventArgs : EventArgs
-    {
-        public PaletteActivatedEventArgs(string activated) { Activated = activated; }
-        public string Activated { get; }
-    }
+    public class PaletteActivatedEventArgs : EventArgs { }
     public delegate void PaletteActivatedEventHandler(object sender, PaletteActivatedEventArgs e);
 
     /// <summary>A named set of palettes: Load is raised when it is first shown, Save when it is hidden.</summary>
@@ -47,8 +43,6 @@ namespace Autodesk.AutoCAD.Windows
         public event PaletteActivatedEventHandler PaletteActivated;
         /// <summary>Adds a palette showing control (a WPF element, held as object).</summary>
         public object AddVisual(string name, object control) { _palettes.Add(new KeyValuePair<string, object>(name, control)); return control; }
-        /// <summary>Stand-in: AutoCAD activates the palette at index.</summary>
-        public void Activate(int index) => PaletteActivated?.Invoke(this, new PaletteActivatedEventArgs(_palettes[index].Key));
     }
 
     /// <summary>AutoCAD's colour picker. Without a user to pick, it ends cancelled and keeps Color.</summary>

@@ -344,36 +344,25 @@ namespace GeometryGym.Ifc
         internal override object[] Args(ReleaseVersion v) => new object[] { ProfileType, ProfileName, Position, _radius };
     }
 
-    public class IfcRevolvedAreaSolid : IfcSolidModel
+    /// <summary>
+    /// The swept area and its position, then what the sweep takes (an axis and angle, or a direction and depth).
+    /// </summary>
+    public abstract class IfcSweptAreaSolid : IfcSolidModel
     {
-        readonly IfcProfileDef _area;
-        readonly IfcAxis2Placement3D _position;
-        readonly IfcAxis1Placement _axis;
-        readonly double _angle;
-        public IfcRevolvedAreaSolid(IfcProfileDef sweptArea, IfcAxis2Placement3D position, IfcAxis1Placement axis, double angle) : base(sweptArea?.Db)
-        {
-            _area = sweptArea;
-            _position = position;
-            _axis = axis;
-            _angle = angle;
-        }
-        internal override object[] Args(ReleaseVersion v) => new object[] { _area, _position, _axis, _angle };
+        readonly object[] _args;
+        internal IfcSweptAreaSolid(IfcProfileDef sweptArea, IfcAxis2Placement3D position, IfcEntity sweep, double extent) : base(sweptArea?.Db) =>
+            _args = new object[] { sweptArea, position, sweep, extent };
+        internal override object[] Args(ReleaseVersion v) => _args;
     }
 
-    public class IfcExtrudedAreaSolid : IfcSolidModel
+    public class IfcRevolvedAreaSolid : IfcSweptAreaSolid
     {
-        readonly IfcProfileDef _area;
-        readonly IfcAxis2Placement3D _position;
-        readonly IfcDirection _direction;
-        readonly double _depth;
-        public IfcExtrudedAreaSolid(IfcProfileDef sweptArea, IfcAxis2Placement3D position, IfcDirection direction, double depth) : base(sweptArea?.Db)
-        {
-            _area = sweptArea;
-            _position = position;
-            _direction = direction;
-            _depth = depth;
-        }
-        internal override object[] Args(ReleaseVersion v) => new object[] { _area, _position, _direction, _depth };
+        public IfcRevolvedAreaSolid(IfcProfileDef sweptArea, IfcAxis2Placement3D position, IfcAxis1Placement axis, double angle) : base(sweptArea, position, axis, angle) { }
+    }
+
+    public class IfcExtrudedAreaSolid : IfcSweptAreaSolid
+    {
+        public IfcExtrudedAreaSolid(IfcProfileDef sweptArea, IfcAxis2Placement3D position, IfcDirection direction, double depth) : base(sweptArea, position, direction, depth) { }
     }
 
     public class IfcBooleanResult : IfcGeometricRepresentationItem

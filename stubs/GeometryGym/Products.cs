@@ -231,16 +231,12 @@ namespace GeometryGym.Ifc
     }
 
     /// <summary>
-    /// 001 passes no distribution system; one given is refused, since assigning systems is not written.
+    /// 001 passes no distribution system (always null), so none is written.
     /// </summary>
     public abstract class IfcDistributionElement<T> : IfcElement<T> where T : struct, Enum
     {
         internal IfcDistributionElement(IfcBuilding host, IfcLocalPlacement placement, IfcProductDefinitionShape representation, IfcRoot system, string name2x3)
-            : base(host, placement, representation, name2x3)
-        {
-            if (system != null)
-                throw new NotSupportedException("Assigning an element to a system is not supported.");
-        }
+            : base(host, placement, representation, name2x3) { }
     }
 
     public class IfcBeam : IfcElement<IfcBeamTypeEnum>

@@ -1,20 +1,18 @@
 // Stand-in for the CAD host program: starts a plug-in inside the AutoCAD stand-in as AutoCAD would. It
 // opens a drawing (empty, or a file in the stand-in's text format), loads the plug-in, runs its
 // IExtensionApplication.Initialize, creates the ribbon and loads the workspace, runs the commands named
-// on the command line by their [CommandMethod] names ("Name", "_.Name", "._Name"; "ribbon:Text" clicks a
-// ribbon button), reports each command's unhandled exception as AutoCAD does, closes the drawing and
-// runs Terminate. What the editor writes goes to standard output.
-//   mono Host.exe [--drawing FILE] [--sysvar NAME=VALUE].. [--pick all|id,id] [--point x,y,z].. PLUGIN.dll [COMMAND]..
+// on the command line by their [CommandMethod] names ("Name", "_.Name", "._Name"), reports each command's
+// unhandled exception as AutoCAD does, closes the drawing and runs Terminate. What the editor writes goes
+// to standard output.
+//   mono Host.exe [--drawing FILE] [--sysvar NAME=VALUE].. [--pick all|id,id] PLUGIN.dll [COMMAND]..
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Ribbon;
 using Autodesk.AutoCAD.Runtime;
 using AutoCAD.StandIn;
@@ -76,20 +74,18 @@ namespace Host
         static int Main(string[] args)
         {
             string drawing = null, pick = null, plugin = null;
-            var points = new List<Point3d>();
             var commands = new List<string>();
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--drawing") drawing = args[++i];
                 else if (args[i] == "--pick") pick = args[++i];
-                else if (args[i] == "--point") { var c = args[++i].Split(',').Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToArray(); points.Add(new Point3d(c[0], c[1], c.Length > 2 ? c[2] : 0)); }
                 else if (args[i] == "--sysvar") { var kv = args[++i].Split(new[] { '=' }, 2); Application.SetSystemVariable(kv[0], kv[1]); }
                 else if (plugin == null) plugin = args[i];
                 else commands.Add(args[i]);
             }
             if (plugin == null)
             {
-                Console.Error.WriteLine("usage: Host.exe [--drawing FILE] [--sysvar NAME=VALUE].. [--pick all|id,id] [--point x,y,z].. PLUGIN.dll [COMMAND]..");
+                Console.Error.WriteLine("usage: Host.exe [--drawing FILE] [--sysvar NAME=VALUE].. [--pick all|id,id] PLUGIN.dll [COMMAND]..");
                 return 2;
             }
             var dir = Path.GetDirectoryName(Path.GetFullPath(plugin));
@@ -113,7 +109,6 @@ namespace Host
             Console.WriteLine("Drawing " + doc.Name + ": " + doc.Database.ModelSpaceRecord.Count() + " entities in model space");
             if (pick != null)
                 doc.Editor.Picks = doc.Database.ModelSpaceRecord.Where(id => pick == "all" || (id.GetObject(OpenMode.ForRead) is Entity e && e.StandInProperties.TryGetValue("id", out var n) && pick.Split(',').Contains(n))).ToList();
-            foreach (var p in points) doc.Editor.Points.Enqueue(p);
 
             CommandTable.Load(asm);
             Type[] types;
@@ -134,10 +129,7 @@ namespace Host
 
             foreach (var c in commands)
             {
-                if (c.StartsWith("ribbon:", StringComparison.OrdinalIgnoreCase))
-                    Click(context, c.Substring(7));
-                else
-                    RunCommand(context, c);
+                RunCommand(context, c);
                 for (string input; (input = doc.TakePendingInput()) != null;)
                     foreach (var cmd in input.Split(new[] { ' ', '\n', '\r', '\x03' }, StringSplitOptions.RemoveEmptyEntries))
                         RunCommand(context, cmd);
@@ -168,17 +160,6 @@ namespace Host
             else
                 Console.Write("\nUnknown command \"" + CommandTable.Normalize(name) + "\".  Press F1 for help.");
             Console.WriteLine();
-        }
-
-        static void Click(CommandContext context, string text)
-        {
-            var button = RibbonServices.RibbonPaletteSet.RibbonControl.Tabs.SelectMany(t => t.Panels).Where(p => p.Source != null).SelectMany(p => p.Source.Items)
-                .OfType<Autodesk.Windows.RibbonCommandItem>().FirstOrDefault(b => string.Equals(b.Text, text, StringComparison.OrdinalIgnoreCase));
-            Console.Write("\nRibbon button " + text);
-            if (button?.CommandHandler == null)
-                Console.WriteLine(": no such button");
-            else
-                context.Run("ribbon button " + text, () => button.CommandHandler.Execute(button));
         }
     }
 }

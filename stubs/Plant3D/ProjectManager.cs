@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using AutoCAD.StandIn;
 using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.DataObjects;
 
@@ -17,9 +18,9 @@ namespace Autodesk.ProcessPower.ProjectManager
         internal PnPProjectFile(Project part, string fileName)
         {
             Part = part;
-            AbsoluteFileName = Path.GetFullPath(Project.Local(fileName));
+            AbsoluteFileName = Path.GetFullPath(DrawingFile.LocalPath(fileName));
             Name = Path.GetFileNameWithoutExtension(AbsoluteFileName);
-            var root = Path.GetFullPath(Project.Local(part.OwnerPlantProject.ProjectFolderPath)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            var root = Path.GetFullPath(DrawingFile.LocalPath(part.OwnerPlantProject.ProjectFolderPath)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             _relative = AbsoluteFileName.StartsWith(root, StringComparison.OrdinalIgnoreCase) ? AbsoluteFileName.Substring(root.Length) : Path.GetFileName(AbsoluteFileName);
         }
         internal Project Part { get; }
@@ -29,7 +30,7 @@ namespace Autodesk.ProcessPower.ProjectManager
         /// <summary>The file's place under the project's current folder; found tells whether a file is there.</summary>
         public string ResolveFileName(ref bool found)
         {
-            var path = Path.Combine(Project.Local(Part.OwnerPlantProject.ProjectFolderPath), _relative);
+            var path = Path.Combine(DrawingFile.LocalPath(Part.OwnerPlantProject.ProjectFolderPath), _relative);
             found = File.Exists(path);
             return path;
         }
@@ -67,12 +68,11 @@ namespace Autodesk.ProcessPower.ProjectManager
         }
         internal bool Holds(string fileName)
         {
-            var full = Path.GetFullPath(Local(fileName));
+            var full = Path.GetFullPath(DrawingFile.LocalPath(fileName));
             bool found = false;
             return _files.Any(f => string.Equals(f.AbsoluteFileName, full, StringComparison.OrdinalIgnoreCase)
                 || string.Equals(Path.GetFullPath(f.ResolveFileName(ref found)), full, StringComparison.OrdinalIgnoreCase));
         }
-        internal static string Local(string p) => Path.DirectorySeparatorChar == '/' ? p.Replace('\\', '/') : p;
     }
 
     public class ProjectPartCollection : IEnumerable<Project>

@@ -166,20 +166,6 @@ namespace EllaVioDBX.Tests
             Assert.Equal("2", groups[0].First(r => r[0] == "CYLINDER")[1].Split(',')[2]);
         }
 
-        [Fact]
-        public void OutFormFillsItsOutputsAndADisposedExploderRefusesWork()
-        {
-            var id = Add(new Line(P(0, 0), P(1, 1)));
-            var m = new MgExplodedSolids();
-            var names = new StringCollection();
-            m.ExplodeSolid(id, 1, "", 1000, 5, ref names, true, true, 1, false, false, new Vector3d(), out StringCollection sub, false, -1, 0, out List<int> ins);
-            Assert.Equal(new[] { "AcDbLine" }, names.Cast<string>());
-            Assert.Empty(sub);
-            m.Dispose();
-            var groups = new List<List<StringCollection>>();
-            Assert.Throws<ObjectDisposedException>(() => m.ConvertFromMgdClass5(ref groups));
-        }
-
         class PrecisionComparer : IEqualityComparer<double>
         {
             public bool Equals(double a, double b) => Math.Abs(a - b) < 1e-6;

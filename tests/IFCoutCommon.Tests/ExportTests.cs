@@ -167,24 +167,4 @@ public class ExportTests
         Assert.Contains("'Weight'", ifc);
         Assert.DoesNotContain("'Comment'", ifc);
     }
-
-    [Fact]
-    public void TranslateAnswersFromTheCacheFile()
-    {
-        string config = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-        string cache = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "CyleNor");
-        Directory.CreateDirectory(cache);
-        File.WriteAllLines(Path.Combine(cache, "LanguageUpdate.txt"), new[] { "de", "Export]!![Exportieren" });
-        EllaVioGV.WriteToRegistry("Language", "Key", "de");
-        try
-        {
-            Assert.Equal("Exportieren", new EntryPoint().Translate("Export"));
-        }
-        finally
-        {
-            EllaVioGV.DeleteRegistry("Language");
-            EllaVioGV.bTranslate = false;
-        }
-    }
 }

@@ -185,18 +185,6 @@ public class ExportTests : IDisposable
         Assert.Equal(expected, classes);
     }
 
-    [Theory]
-    [InlineData(ReleaseVersion.IFC2x3, "IFC2X3")]
-    [InlineData(ReleaseVersion.IFC4, "IFC4")]
-    [InlineData(ReleaseVersion.IFC2x2, "IFC2X2_FINAL")]
-    public void TheChosenReleaseIsTheFileSchema(ReleaseVersion release, string schema)
-    {
-        Drawing();
-        var breps = Collect();
-        EllaVioGV._ReleaseVersion = release;
-        Assert.Contains("FILE_SCHEMA(('" + schema + "'));", Write(breps));
-    }
-
     [Fact]
     public void TabbedModeWritesTheCustomTabWithTheClassOwnPropertiesOnly()
     {

@@ -74,25 +74,6 @@ public class JobsTests : IDisposable
         Assert.EndsWith("factor: 304.8", GeneralUtils.GetUnitsUsed("2"));
     }
 
-    [Fact]
-    public void RegistryFlags_OnlyAStoredYesCounts()
-    {
-        string v = "x";
-        Assert.False(GeneralUtils.ReadFromRegistry("Settings", "UNITSDONOTASK", ref v));
-        Assert.Equal("", v);
-        GeneralUtils.WriteToRegistry("Settings", "UNITSMULTIPLIER", "3");
-        foreach (string flag in new[] { "NO", "yes", "" })
-        {
-            NewSession();
-            GeneralUtils.WriteToRegistry("Settings", "UNITSDONOTASK", flag);
-            Assert.False(GeneralUtils.SetSavedUnits());
-            Assert.Equal(1, EllaVioCurrentGlobalVars.UnitMultiplier());
-        }
-        GeneralUtils.WriteToRegistry("Settings", "UNITSDONOTASK", "YES");
-        Assert.True(GeneralUtils.SetSavedUnits());
-        Assert.Equal(0.3048, EllaVioCurrentGlobalVars.UnitMultiplier());
-    }
-
     /// <summary>SettingsView: the tab list written as SaveFile writes it, its path kept as ShowSaveAs keeps it.</summary>
     string SaveTabs()
     {

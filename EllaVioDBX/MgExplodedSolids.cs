@@ -3,7 +3,9 @@
 //   PLANE p..             (outer loop of a planar face)     CYLINDER base lower upper radius axis void
 //   HALFCYLINDER p p p p p p void (partial cylinder side)  SPHERE centre radius void
 //   CONE base apex halfangle lower axis ref length radius void
-//   TORUS centre start end major minor axis ref lemon void  TESSELLATE p.. FACE=n p.. FACE=n (other faces)
+//   TORUS centre -sweep 0 major minor axis ref lemon void  TESSELLATE p.. FACE=n p.. FACE=n (other faces)
+//       (the parsers keep the TORUS start field as the torus' Angle, which the IFC writer revolves by minus
+//       that, from 90 degrees before ref: so the field is minus the sweep and ref lies 90 degrees past the start)
 //   LINE p p | CIRCLE c n r | ARC c n r p p | POLYLINE (LINE p p | ARC c n r p p).. | 3DPOLYLINE p..
 //   ELLIPSE c n major minor majordir minordir | TEXT p n rotation text height | HATCH p.. (one per loop)
 // Points and vectors are "x,y,z" with invariant decimals; angles are radians; void is 1 for a face of a hole.
@@ -145,7 +147,7 @@ namespace EllaVioDBX.ExplodedSolids
                 if (f.Kind == SurfaceKind.Cylinder && f.Radius < _insulationRadius)
                     r.Add(Rec("CYLINDER", P(f.Origin), N(f.Lower), N(f.Upper), N(_insulationRadius), V(f.Axis), "0"));
                 else if (f.Kind == SurfaceKind.Torus && f.MinorRadius < _insulationRadius)
-                    r.Add(Rec("TORUS", P(f.Origin), N(f.StartAngle), N(f.EndAngle), N(f.Radius), N(_insulationRadius), V(f.Axis), V(f.RefAxis), f.Radius < _insulationRadius ? "1" : "0", "0"));
+                    r.Add(Torus(f, _insulationRadius, f.Radius < _insulationRadius ? "1" : "0", "0"));
             }
             return r;
         }
@@ -210,13 +212,17 @@ namespace EllaVioDBX.ExplodedSolids
                     return Rec("CYLINDER", P(f.Origin), N(f.Lower), N(f.Upper), N(f.Radius), V(f.Axis), v);
                 case SurfaceKind.Sphere: return Rec("SPHERE", P(f.Origin), N(f.Radius), v);
                 case SurfaceKind.Cone: return Rec("CONE", P(f.Origin), P(f.Apex), N(f.HalfAngle), N(f.Lower), V(f.Axis), V(f.RefAxis), N(f.Upper), N(f.Radius), v);
-                case SurfaceKind.Torus: return Rec("TORUS", P(f.Origin), N(f.StartAngle), N(f.EndAngle), N(f.Radius), N(f.MinorRadius), V(f.Axis), V(f.RefAxis), f.Radius < f.MinorRadius ? "1" : "0", v);
+                case SurfaceKind.Torus: return Torus(f, f.MinorRadius, f.Radius < f.MinorRadius ? "1" : "0", v);
                 default:
                     var t = Rec("TESSELLATE");
                     for (int i = 0; i < f.Mesh.Count; i++) { t.AddRange(f.Mesh[i].Select(P).ToArray()); t.Add("FACE=" + i); }
                     return t;
             }
         }
+
+        /// <summary>The TORUS record of face f with tube radius minor, in the form the parsers read (see the top).</summary>
+        static StringCollection Torus(Face f, double minor, string lemon, string v) =>
+            Rec("TORUS", P(f.Origin), N(f.StartAngle - f.EndAngle), "0", N(f.Radius), N(minor), V(f.Axis), V(f.RefAxis.RotateBy(f.StartAngle + Math.PI / 2, f.Axis)), lemon, v);
 
         /// <summary>Start, middle and end of a partial cylinder's arc around centre.</summary>
         static IEnumerable<Point3d> Arc3(Face f, Point3d centre)

@@ -54,7 +54,7 @@ namespace EllaVioDBX.Tests
             s.Faces.Add(new Face(SurfaceKind.Sphere) { Origin = P(1, 2, 3), Radius = 4 });
             s.Faces.Add(new Face(SurfaceKind.Cone) { Radius = 3, HalfAngle = Math.Atan(0.5), Upper = 4 });
             s.Faces.Add(new Face(SurfaceKind.Cylinder) { Radius = 2, Upper = 3, EndAngle = Math.PI });
-            s.Faces.Add(new Face(SurfaceKind.Torus) { Radius = 10, MinorRadius = 1 });
+            s.Faces.Add(new Face(SurfaceKind.Torus) { Radius = 10, MinorRadius = 1, StartAngle = Math.PI / 2, EndAngle = Math.PI });
             s.Faces.Add(new Face(SurfaceKind.Other));
             s.Faces.Last().Mesh.Add(new[] { P(0, 0), P(1, 0), P(0, 1) });
             var groups = Explode(Add(s));
@@ -68,9 +68,10 @@ namespace EllaVioDBX.Tests
             Assert.Equal(6, Assert.Single(b._cones).Apex.Z, 6);
             Assert.True(P(-2, 0, 3).IsEqualTo(Assert.Single(b._halfCylinders)._curves[1].EndPoint));
             Assert.Equal(3, Assert.Single(b._tesselates)._AllPoints.Single().Count);
-            var torus = groups.Single().Single(r => r[0] == "TORUS");
-            Assert.Equal(new[] { "TORUS", "0,0,0", "0", "6.2831853072", "10", "1", "0,0,1", "1,0,0", "0", "0" }, torus.Cast<string>());
-            Assert.Equal(10, Assert.Single(b._toruses).MajorRadius);
+            // The IFC writer revolves by minus Angle from 90 degrees before ReferenceAxis: the quarter from (0,10) on.
+            var torus = Assert.Single(b._toruses);
+            Assert.Equal(Math.PI / 2, -torus.Angle, 4);
+            Assert.True(P(0, 10).IsEqualTo(torus.Center + torus.ReferenceAxis.RotateBy(-Math.PI / 2, torus.AxisOfSymmetry) * torus.MajorRadius));
             Assert.Equal("AcDb3dSolid", Assert.Single(_ent.Cast<string>()));
         }
 

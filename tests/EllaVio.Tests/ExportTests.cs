@@ -12,13 +12,14 @@ using Autodesk.ProcessPower.ProjectManager;
 using EllaVio;
 using EllaVio.HelperClasses;
 using EllaVio.Models;
+using EllaVio.Views;
 using EllaVioDBX.ExplodedSolids;
 using Xunit;
 using IFC = IFCoutCommon;
 
 /// <summary>The export jobs (EllaVioExport, EllaVioExportAll, MDCIFCManualExport) through the plain code their
-/// windows call. StartupSplash is a Window (no Mono): what its ExplodeInDBX/AddToAllBreps/GenerateIFC do is
-/// fed here by the DBX, a short record reader (Brep) and EntryPoint called in GenerateIFC's order.</summary>
+/// windows call. StartupSplash is a Window (no Mono): its worker runs here in a line-for-line copy
+/// (StartupSplashWorker).</summary>
 public class ExportTests : IDisposable
 {
     const string Plant3D = @"C:\Program Files\Autodesk\AutoCAD Plant 3D 2024\";
@@ -51,6 +52,8 @@ TEXT at=0,2600,0 height=100 text=T-1
         GeneralUtils.SetInsulationOptions(); // ExportOptionsView.Window_Loaded
         EllaVioCurrentGlobalVars._IFCUnits = IFCUnits.Millimetre;
         EllaVioCurrentGlobalVars.SetUnitMultiplier(2);
+        EllaVioCurrentGlobalVars.IsMixedUnits = false;
+        EllaVioGV.ExportNestedEntities = false;
     }
 
     public void Dispose()
@@ -77,72 +80,21 @@ TEXT at=0,2600,0 height=100 text=T-1
 
     static List<Plant3DPartData> Parts => EllaVioGV._databaseIds.SelectMany(d => d._Plants).ToList();
 
-    static Point3d Pt(string s, Func<double, double> f = null)
+    /// <summary>StartupSplash's worker as the export starts it (imode 0): ProgressAllObjectIds over the collected parts.</summary>
+    static List<BrepSimpleClone> Explode()
     {
-        var v = s.Split(',').Select(GeneralUtils.ConvertToDouble).Select(f ?? GeneralUtils.MultBy).ToArray();
-        return new Point3d(v[0], v[1], v[2]);
-    }
-    static PointXYZ Xyz(Point3d p) => new PointXYZ(p.X, p.Y, p.Z);
-
-    /// <summary>What ExplodeInDBX does with each part (same DBX arguments), one brep a group; the records read
-    /// as AddCylinder/AddPlane/AddLine read them; an insulation group takes the insulation colour.</summary>
-    static List<BrepSimpleClone> Explode(IEnumerable<Plant3DPartData> parts)
-    {
-        var breps = new List<BrepSimpleClone>();
-        using (var mg = new MgExplodedSolids())
-        {
-            mg.LockDocument();
-            foreach (var plnt in parts)
-            {
-                StringCollection ent = new StringCollection(), sub = new StringCollection();
-                var ins = new List<int>();
-                mg.ExplodeSolid(plnt.ObjectId, EllaVioCurrentGlobalVars.UnitMultiplier(), plnt.PnPClassName, GeneralUtils.GetMaxNumber(), EllaVioGV._MinArea,
-                    ref ent, EllaVioGV.m_bExportMesh, EllaVioGV._bIncludeAcadEntities, EllaVioGV.ImportingProgram, EllaVioGV._ExplodeBlocksCheck, plnt.IsBlock,
-                    plnt.Mat.Translation, ref sub, EllaVioGV.ExportNestedEntities, EllaVioGV._HatchPatternOptions, plnt.InsulationDiameter, ref ins);
-                var groups = new List<List<StringCollection>>();
-                mg.ConvertFromMgdClass5(ref groups);
-                for (int i = 0; i < groups.Count; i++)
-                {
-                    bool insulation = ins.Contains(i);
-                    var b = new BrepSimpleClone { _plnt = plnt, _IsInsulation = insulation, entNames = ent,
-                        RED = insulation ? EllaVioGV.R : plnt.Red, GREEN = insulation ? EllaVioGV.G : plnt.Green, BLUE = insulation ? EllaVioGV.B : plnt.Blue };
-                    foreach (StringCollection r in groups[i])
-                        if (r[0] == "CYLINDER")
-                        {
-                            Point3d o = Pt(r[1]);
-                            var axis = Pt(r[5], d => d).GetAsVector().GetNormal();
-                            Func<int, double> len = k => GeneralUtils.MultBy(GeneralUtils.ConvertToDouble(r[k]));
-                            b.AddToCylinders(new IFCCylinder { startPt = o + axis * len(2), endPt = o + axis * len(3), Radius = len(4), _surfaceType = SurfaceType.Cylinder });
-                        }
-                        else if (r[0] == "PLANE")
-                            b.AddToPlanes(new IFCFlatPlane { _points = r.Cast<string>().Skip(1).Select(s => Xyz(Pt(s))).ToList() });
-                        else if (r[0] == "LINE")
-                            b._curves.Add(new CELine { StartPt = Xyz(Pt(r[1])), EndPt = Xyz(Pt(r[2])) });
-                    plnt.StructuralName = plnt.ObjectId.ObjectClass.DxfName;
-                    breps.Add(b);
-                }
-            }
-        }
-        return breps;
+        var worker = new StartupSplashWorker();
+        worker.Run();
+        return worker.GetBrep();
     }
 
-    /// <summary>StartupSplash.GenerateIFC: the same EntryPoint calls in the same order (mode 0); the points
-    /// as AppendToAllPoints gathers them.</summary>
+    /// <summary>StartupSplash's worker as the file is written (imode 1): GenerateIFC.</summary>
     string Write(List<BrepSimpleClone> breps)
     {
         string file = Path.Combine(_dir, "out.ifc");
-        var ep = new IFC.EntryPoint(0, file, IFC.IFCVersion.IFC4, EllaVioGV.m_bShowColor);
-        ep.SetNumOFEntities(breps.Count);
-        ep.SetExportLayer(EllaVioGV.ExportLayer);
-        ep.SetExportedPropertyMode(IFC.ExportedPropertyMode.Component);
-        ep.SetExportWithValueOnly(EllaVioGV._bExportWithValueOnly);
-        ep.SetGroupTabName(EllaVioGV._CustomizedPropsFile.GroupName);
-        var pts = breps.SelectMany(b => b._curves.OfType<CELine>().SelectMany(l => new[] { l.StartPt, l.EndPt }).Concat(b._planes.SelectMany(p => p._points))
-            .Concat(b._cylinders.SelectMany(c => new[] { Xyz(c.startPt), Xyz(c.endPt) })));
-        ep.GenerateIFCModelAll(pts.Select(p => new IFC.Point3D(Math.Round(p.x, 5), Math.Round(p.y, 5), Math.Round(p.z, 5))).ToList(), false);
-        foreach (var b in breps)
-            ep.GenerateIFCModel((IFC.BrepSimpleClone)b, false);
-        Assert.True(ep.CreateTheIFCFile());
+        var worker = new StartupSplashWorker(breps, file);
+        worker.Run();
+        Assert.True(worker.OK);
         return File.ReadAllText(file);
     }
 
@@ -177,7 +129,7 @@ TEXT at=0,2600,0 height=100 text=T-1
         Application.DocumentManager.Open(Save("a.dwg", Drawing));
         GeneralUtils.SelectAll(false);
 
-        string ifc = Write(Explode(Parts));
+        string ifc = Write(Explode());
 
         string pipe = Element(ifc, "IFCPIPESEGMENT", "Pipe"), insulation = Element(ifc, "IFCDISCRETEACCESSORY", "Pipe Insulation");
         Assert.NotEqual("", insulation);
@@ -202,17 +154,9 @@ TEXT at=0,2600,0 height=100 text=T-1
             // ReportRunForFilesView.ProcessAllPlant: a drawing that is not open is read into a side database.
             var db = new Database(false, false);
             db.ReadDwgFile(Save(name, Drawing), FileOpenMode.OpenForReadAndAllShare, false, null);
-            // StartupSplash.SetAllIds (imode 2): each visible model-space entity through SetSelectionData.
             EllaVioGV._databaseIds.Clear();
-            var dbs = new DatabaseIds { db = db };
-            Autodesk.ProcessPower.DataLinks.DataLinksManager dlm = null;
-            GeneralUtils.SetDataLink(ref dlm);
-            using (var tr = db.TransactionManager.StartTransaction())
-                foreach (ObjectId id in (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead))[BlockTableRecord.ModelSpace], OpenMode.ForRead))
-                    if (((Entity)tr.GetObject(id, OpenMode.ForRead, false, true)).Visible)
-                        GeneralUtils.SetSelectionData(ref dbs, tr, dlm, id, true);
-            EllaVioGV._databaseIds.Add(dbs);
-            combined.AddRange(Explode(Parts)); // ProcessExport with bCombine: EllaVioGV.combinedbreps
+            new StartupSplashWorker(db).Run(); // StartupSplash(db, false): SetAllIds
+            combined.AddRange(Explode()); // ProcessExport with bCombine: EllaVioGV.combinedbreps
         }
 
         string ifc = Write(combined);
@@ -276,6 +220,6 @@ TEXT at=0,2600,0 height=100 text=T-1
         Assert.Equal(option, EllaVioGV._HatchPatternOptions);
 
         GeneralUtils.SelectAllAcad(false);
-        Assert.Equal(lines, Explode(Parts).Sum(b => b._curves.Count));
+        Assert.Equal(lines, Explode().Sum(b => b._curves.Count));
     }
 }

@@ -2615,7 +2615,8 @@ namespace EllaVio.Views
         /// AddInsulation; with nested export, a group whose block has an XDATA entry of the part
         /// (BlockName) becomes its own part (SetNewPart), and the rest become one brep per group
         /// or one combined brep. Insulation groups are dropped when insulation is off. The XDATA
-        /// entries are used up here, so the part itself is not classed by them.
+        /// entries that name a block are used up here, so the part itself is not classed by them;
+        /// the others (a plain entity's XDATA) stay with the part.
         /// </summary>
         private void ExplodeInDBX(MgExplodedSolids mgExplode, Plant3DPartData plnt, ObjectId id)
         {
@@ -2629,8 +2630,8 @@ namespace EllaVio.Views
                         plnt.InsulationDiameter, ref _insulationIdices);
             List<List<StringCollection>> objData5 = new List<List<StringCollection>>();
             mgExplode.ConvertFromMgdClass5(ref objData5);
-            List<XDATAList> nested = plnt.XDATAListCol;
-            plnt.XDATAListCol = new List<XDATAList>();
+            List<XDATAList> nested = plnt.XDATAListCol.FindAll(x => x.BlockName.Length > 0);
+            plnt.XDATAListCol = plnt.XDATAListCol.FindAll(x => x.BlockName.Length == 0);
 
             List<StringCollection> cylinders = new List<StringCollection>();
             bool bPipe = plnt.ExtendedType.Equals("PIPE", StringComparison.OrdinalIgnoreCase);

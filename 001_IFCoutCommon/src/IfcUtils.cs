@@ -735,11 +735,12 @@ namespace IFCoutCommon
                 // chosen for it.
                 _iCounter++;
 
-                string structuralName = "";
+                // The object class is the key used for classification; without one, the class
+                // name, trimmed.
+                string structuralName = plnt.StructuralName;
 
                 if (structuralName.Length == 0)
                 {
-                    // The class name, trimmed, is the key used for classification.
                     structuralName = plnt.PnPClassName.Trim();
                 }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -37,6 +38,24 @@ ENTITY class=AcPpDb3dEquipment PnPClassName=Tank Tag=T-1 color=2 visible=0 {
 LINE from=0,0,0 to=0,5000,0 color=3
 XDATA app=Fences 1000=Kind=Fence
 TEXT at=0,2600,0 height=100 text=T-1
+";
+    /// <summary>An insulated elbow turning from 90 to 180 degrees, a pump of two solids, a heat exchanger, a plate with a hole.</summary>
+    const string More = @"
+ENTITY class=AcPpDb3dPipeInlineAsset PnPClassName=Elbow MatchingPipeOd=114 InsulationThickness=50 {
+  SOLID {
+    FACE TORUS origin=0,0,2000 radius=150 minor=57 start=90 end=180
+  }
+}
+ENTITY class=AcPpDb3dEquipment PnPClassName=Pump {
+  SOLID box=400,300,300 at=3000,0,150
+  SOLID cylinder=100,300 at=3000,300,150
+}
+ENTITY class=AcPpDb3dEquipment PnPClassName=HeatExchanger {
+  SOLID cylinder=300,2000 at=5000,0,1000
+}
+SOLID box=1000,500,20 at=0,-2000,10 {
+  FACE CYLINDER origin=0,-2000,0 radius=50 upper=20 void=1
+}
 ";
     readonly string _dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 
@@ -99,6 +118,7 @@ TEXT at=0,2600,0 height=100 text=T-1
     }
 
     static string Element(string ifc, string type, string name) => Regex.Match(ifc, @"=" + type + @"\('([^']+)',[^;]*'" + name + "'").Groups[1].Value;
+    static string At(string ifc, string id) => Regex.Match(ifc, "(?m)^" + id + "=(.*);\r?$").Groups[1].Value;
     static string Value(Plant3DPartData p, string name) => p.PropValues[p.PropNames.IndexOf(name)];
 
     [Fact]
@@ -125,8 +145,9 @@ TEXT at=0,2600,0 height=100 text=T-1
     public void Export_EachPartsClassPropertiesInsulationAndGeometryReachTheFile(bool showColor)
     {
         EllaVioGV.m_bShowColor = showColor;
+        EllaVioGV.ExportNestedEntities = true; // as SettingsView reads it
         Product(Plant3D);
-        Application.DocumentManager.Open(Save("a.dwg", Drawing));
+        Application.DocumentManager.Open(Save("a.dwg", Drawing + More));
         GeneralUtils.SelectAll(false);
 
         string ifc = Write(Explode());
@@ -142,6 +163,20 @@ TEXT at=0,2600,0 height=100 text=T-1
         Assert.Contains("IFCPROPERTYSINGLEVALUE('Size',$,IFCLABEL('4in'),$)", ifc);
         Assert.Contains("IFCPROPERTYSINGLEVALUE('Tag',$,IFCLABEL('T-1'),$)", ifc);
         Assert.Equal(showColor, Regex.IsMatch(ifc, @"=IFCSURFACESTYLERENDERING\(#\d+,0\.3,"));
+
+        // The elbow and its insulation turn a quarter about the placement's RefDirection, from the profile's
+        // centre on Axis x RefDirection: (-1,0,0) x (0,0,1) = (0,1,0), the elbow's start at 90 degrees.
+        var elbow = Regex.Matches(ifc, @"=IFCREVOLVEDAREASOLID\(#\d+,(#\d+),#\d+,([^)]+)\)").Cast<Match>().ToList();
+        Assert.Equal(2, elbow.Count);
+        Assert.All(elbow, m => Assert.Equal(Math.PI / 2, double.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture), 9));
+        Assert.All(elbow, m => Assert.Equal(new[] { "IFCCARTESIANPOINT((0.,0.,2000.))", "IFCDIRECTION((-1.,0.,0.))", "IFCDIRECTION((0.,0.,1.))" },
+            Regex.Matches(At(ifc, m.Groups[1].Value), @"#\d+").Cast<Match>().Select(a => At(ifc, a.Value))));
+        Assert.NotEqual("", Element(ifc, "IFCHEATEXCHANGER", "HeatExchanger")); // by its object class, equipment
+        Assert.NotEqual("", Element(ifc, "IFCBUILDINGELEMENTPROXY", "3DSOLID"));
+        Assert.DoesNotMatch(@"=IFCSWEPTDISKSOLID\(#\d+,50\.", ifc); // the plate's hole
+        var ids = Regex.Matches(ifc, @"=IFC\w+\('([0-9A-Za-z_$]{22})'").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+        Assert.Equal(2, Regex.Matches(ifc, @"=IFCPUMP\(").Count);
+        Assert.Equal(ids.Count, ids.Distinct().Count());
     }
 
     [Fact]

@@ -319,6 +319,7 @@ namespace EllaVio.Models
                 lifc.northPole = new IFCoutCommon.PointXYZ(sp.northPole.X, sp.northPole.Y, sp.northPole.Z);
                 lifc.southPole = new IFCoutCommon.PointXYZ(sp.southPole.X, sp.southPole.Y, sp.southPole.Z);
                 lifc.Center = new IFCoutCommon.PointXYZ(sp.Center.X, sp.Center.Y, sp.Center.Z);
+                lifc.bIsVoid = sp.bIsVoid;
 
                 List<IFCoutCommon.PointXYZ> pts = new List<IFCoutCommon.PointXYZ>();
                 // The sample points are a half circle of the sphere's radius, centred at the
@@ -345,8 +346,9 @@ namespace EllaVio.Models
             foreach (IFCCylinder cy in brep._cylinders)
             {
                 IFCoutCommon.IFCCylinder lifc = new IFCoutCommon.IFCCylinder();
-                // Only the radius and the two end points describe the exported cylinder.
+                // The radius, the two end points and the void flag describe the exported cylinder.
                 lifc.Radius = cy.Radius;
+                lifc.bIsVoid = cy.bIsVoid;
                 lifc.startPt = new IFCoutCommon.PointXYZ(cy.startPt.X, cy.startPt.Y, cy.startPt.Z);
                 lifc.endPt = new IFCoutCommon.PointXYZ(cy.endPt.X, cy.endPt.Y, cy.endPt.Z);
                 cyls.Add(lifc);
@@ -368,6 +370,7 @@ namespace EllaVio.Models
                 lifc.Center = new IFCoutCommon.PointXYZ(tori.Center.X, tori.Center.Y, tori.Center.Z);
                 lifc.IsLemon = tori.IsLemon;
                 lifc.FullTorus = tori.FullTorus;
+                lifc.bIsVoid = tori.bIsVoid;
                 // The torus is the only conversion here that sets the surface type itself.
                 lifc._surfaceType = IFCoutCommon.SurfaceType.Torus;
                 // Both axes are normalized before export; the stored vectors keep their original
@@ -479,6 +482,7 @@ namespace EllaVio.Models
                     zNormal = cne.ReferenceAxis.GetNormal();
                     lifc.ReferenceAxis = new IFCoutCommon.VectorXYZ(zNormal.X, zNormal.Y, zNormal.Z);
                     lifc.HalfAngle = cne.HalfAngle;
+                    lifc.bIsVoid = cne.bIsVoid;
                     lifc.Apex = new IFCoutCommon.PointXYZ(cne.Apex.X, cne.Apex.Y, cne.Apex.Z);
                     lifc.Length = cne.Length;
                     lifc.BaseCenter = new IFCoutCommon.PointXYZ(cne.BaseCenter.X, cne.BaseCenter.Y, cne.BaseCenter.Z);

@@ -2411,13 +2411,25 @@ namespace EllaVio.Views
         {
             try
             {
+                // Only the first element keeps the part's Guid, as a GlobalId is unique in the file;
+                // the others take the part's data without it.
+                Plant3DPartData part = plnt;
+                Plant3DPartData others = new Plant3DPartData
+                {
+                    Red = plnt.Red, Green = plnt.Green, Blue = plnt.Blue, Normal = plnt.Normal, Perp = plnt.Perp, IsStructural = plnt.IsStructural,
+                    IsOnLockedLayer = plnt.IsOnLockedLayer, IsPlant3d = plnt.IsPlant3d, IsBlock = plnt.IsBlock, InsulationDiameter = plnt.InsulationDiameter,
+                    Transparency = plnt.Transparency, PropNames = plnt.PropNames, PropValues = plnt.PropValues, PnPClassName = plnt.PnPClassName,
+                    StartPt = plnt.StartPt, EndPt = plnt.EndPt, Mat = plnt.Mat, StructuralName = plnt.StructuralName, ObjectId = plnt.ObjectId,
+                    ExtendedType = plnt.ExtendedType, XDATAListCol = plnt.XDATAListCol
+                };
                 foreach (List<StringCollection> objData1 in objData5)
                 {
                     if (objData1.Count == 0)
                     {
                         continue;
                     }
-                    AddOneEnt(objData1, entNames, plnt, ref icount, id, ref iadded);
+                    AddOneEnt(objData1, entNames, part, ref icount, id, ref iadded);
+                    part = others;
                 }
             }
             catch { }
@@ -2752,7 +2764,7 @@ namespace EllaVio.Views
 
                         // Dropping anonymous names can shorten the list. The count test below then
                         // fails, and every non-empty group becomes its own brep carrying the
-                        // parent's data.
+                        // parent's data (its Guid only on the first).
                         if (_NotVisiblesubpartNames.Count > 0 && plnt.XDATAListCol.Count > 0)
                         {
                             // see if we can match a full plant3d part.
@@ -2826,7 +2838,7 @@ namespace EllaVio.Views
                             else
                             {
                                 // One brep per non-empty group, all carrying the parent part's
-                                // data.
+                                // data (its Guid only on the first).
                                 AddMultipleEnts(objData5, _subpartNames, plnt, id, ref iadded);
                             }
                         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -12,13 +13,14 @@ using Autodesk.ProcessPower.ProjectManager;
 using EllaVio;
 using EllaVio.HelperClasses;
 using EllaVio.Models;
+using EllaVio.Views;
 using EllaVioDBX.ExplodedSolids;
 using Xunit;
 using IFC = IFCoutCommon;
 
 /// <summary>The export jobs (EllaVioExport, EllaVioExportAll, MDCIFCManualExport) through the plain code their
-/// windows call. StartupSplash is a Window (no Mono): what its ExplodeInDBX/AddToAllBreps/GenerateIFC do is
-/// fed here by the DBX, a short record reader (Brep) and EntryPoint called in GenerateIFC's order.</summary>
+/// windows call. StartupSplash is a Window (no Mono): its worker runs here in a line-for-line copy
+/// (StartupSplashWorker).</summary>
 public class ExportTests : IDisposable
 {
     const string Plant3D = @"C:\Program Files\Autodesk\AutoCAD Plant 3D 2024\";
@@ -37,6 +39,24 @@ LINE from=0,0,0 to=0,5000,0 color=3
 XDATA app=Fences 1000=Kind=Fence
 TEXT at=0,2600,0 height=100 text=T-1
 ";
+    /// <summary>An insulated elbow turning from 90 to 180 degrees, a pump of two solids, a heat exchanger, a plate with a hole.</summary>
+    const string More = @"
+ENTITY class=AcPpDb3dPipeInlineAsset PnPClassName=Elbow MatchingPipeOd=114 InsulationThickness=50 {
+  SOLID {
+    FACE TORUS origin=0,0,2000 radius=150 minor=57 start=90 end=180
+  }
+}
+ENTITY class=AcPpDb3dEquipment PnPClassName=Pump {
+  SOLID box=400,300,300 at=3000,0,150
+  SOLID cylinder=100,300 at=3000,300,150
+}
+ENTITY class=AcPpDb3dEquipment PnPClassName=HeatExchanger {
+  SOLID cylinder=300,2000 at=5000,0,1000
+}
+SOLID box=1000,500,20 at=0,-2000,10 {
+  FACE CYLINDER origin=0,-2000,0 radius=50 upper=20 void=1
+}
+";
     readonly string _dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 
     public ExportTests()
@@ -51,6 +71,8 @@ TEXT at=0,2600,0 height=100 text=T-1
         GeneralUtils.SetInsulationOptions(); // ExportOptionsView.Window_Loaded
         EllaVioCurrentGlobalVars._IFCUnits = IFCUnits.Millimetre;
         EllaVioCurrentGlobalVars.SetUnitMultiplier(2);
+        EllaVioCurrentGlobalVars.IsMixedUnits = false;
+        EllaVioGV.ExportNestedEntities = false;
     }
 
     public void Dispose()
@@ -77,76 +99,26 @@ TEXT at=0,2600,0 height=100 text=T-1
 
     static List<Plant3DPartData> Parts => EllaVioGV._databaseIds.SelectMany(d => d._Plants).ToList();
 
-    static Point3d Pt(string s, Func<double, double> f = null)
+    /// <summary>StartupSplash's worker as the export starts it (imode 0): ProgressAllObjectIds over the collected parts.</summary>
+    static List<BrepSimpleClone> Explode()
     {
-        var v = s.Split(',').Select(GeneralUtils.ConvertToDouble).Select(f ?? GeneralUtils.MultBy).ToArray();
-        return new Point3d(v[0], v[1], v[2]);
-    }
-    static PointXYZ Xyz(Point3d p) => new PointXYZ(p.X, p.Y, p.Z);
-
-    /// <summary>What ExplodeInDBX does with each part (same DBX arguments), one brep a group; the records read
-    /// as AddCylinder/AddPlane/AddLine read them; an insulation group takes the insulation colour.</summary>
-    static List<BrepSimpleClone> Explode(IEnumerable<Plant3DPartData> parts)
-    {
-        var breps = new List<BrepSimpleClone>();
-        using (var mg = new MgExplodedSolids())
-        {
-            mg.LockDocument();
-            foreach (var plnt in parts)
-            {
-                StringCollection ent = new StringCollection(), sub = new StringCollection();
-                var ins = new List<int>();
-                mg.ExplodeSolid(plnt.ObjectId, EllaVioCurrentGlobalVars.UnitMultiplier(), plnt.PnPClassName, GeneralUtils.GetMaxNumber(), EllaVioGV._MinArea,
-                    ref ent, EllaVioGV.m_bExportMesh, EllaVioGV._bIncludeAcadEntities, EllaVioGV.ImportingProgram, EllaVioGV._ExplodeBlocksCheck, plnt.IsBlock,
-                    plnt.Mat.Translation, ref sub, EllaVioGV.ExportNestedEntities, EllaVioGV._HatchPatternOptions, plnt.InsulationDiameter, ref ins);
-                var groups = new List<List<StringCollection>>();
-                mg.ConvertFromMgdClass5(ref groups);
-                for (int i = 0; i < groups.Count; i++)
-                {
-                    bool insulation = ins.Contains(i);
-                    var b = new BrepSimpleClone { _plnt = plnt, _IsInsulation = insulation, entNames = ent,
-                        RED = insulation ? EllaVioGV.R : plnt.Red, GREEN = insulation ? EllaVioGV.G : plnt.Green, BLUE = insulation ? EllaVioGV.B : plnt.Blue };
-                    foreach (StringCollection r in groups[i])
-                        if (r[0] == "CYLINDER")
-                        {
-                            Point3d o = Pt(r[1]);
-                            var axis = Pt(r[5], d => d).GetAsVector().GetNormal();
-                            Func<int, double> len = k => GeneralUtils.MultBy(GeneralUtils.ConvertToDouble(r[k]));
-                            b.AddToCylinders(new IFCCylinder { startPt = o + axis * len(2), endPt = o + axis * len(3), Radius = len(4), _surfaceType = SurfaceType.Cylinder });
-                        }
-                        else if (r[0] == "PLANE")
-                            b.AddToPlanes(new IFCFlatPlane { _points = r.Cast<string>().Skip(1).Select(s => Xyz(Pt(s))).ToList() });
-                        else if (r[0] == "LINE")
-                            b._curves.Add(new CELine { StartPt = Xyz(Pt(r[1])), EndPt = Xyz(Pt(r[2])) });
-                    plnt.StructuralName = plnt.ObjectId.ObjectClass.DxfName;
-                    breps.Add(b);
-                }
-            }
-        }
-        return breps;
+        var worker = new StartupSplashWorker();
+        worker.Run();
+        return worker.GetBrep();
     }
 
-    /// <summary>StartupSplash.GenerateIFC: the same EntryPoint calls in the same order (mode 0); the points
-    /// as AppendToAllPoints gathers them.</summary>
+    /// <summary>StartupSplash's worker as the file is written (imode 1): GenerateIFC.</summary>
     string Write(List<BrepSimpleClone> breps)
     {
         string file = Path.Combine(_dir, "out.ifc");
-        var ep = new IFC.EntryPoint(0, file, IFC.IFCVersion.IFC4, EllaVioGV.m_bShowColor, (IFC.IFCUnits)EllaVioCurrentGlobalVars._IFCUnits);
-        ep.SetNumOFEntities(breps.Count);
-        ep.SetExportLayer(EllaVioGV.ExportLayer);
-        ep.SetExportedPropertyMode(IFC.ExportedPropertyMode.Component);
-        ep.SetExportWithValueOnly(EllaVioGV._bExportWithValueOnly);
-        ep.SetGroupTabName(EllaVioGV._CustomizedPropsFile.GroupName);
-        var pts = breps.SelectMany(b => b._curves.OfType<CELine>().SelectMany(l => new[] { l.StartPt, l.EndPt }).Concat(b._planes.SelectMany(p => p._points))
-            .Concat(b._cylinders.SelectMany(c => new[] { Xyz(c.startPt), Xyz(c.endPt) })));
-        ep.GenerateIFCModelAll(pts.Select(p => new IFC.Point3D(Math.Round(p.x, 5), Math.Round(p.y, 5), Math.Round(p.z, 5))).ToList(), false);
-        foreach (var b in breps)
-            ep.GenerateIFCModel((IFC.BrepSimpleClone)b, false);
-        Assert.True(ep.CreateTheIFCFile());
+        var worker = new StartupSplashWorker(breps, file);
+        worker.Run();
+        Assert.True(worker.OK);
         return File.ReadAllText(file);
     }
 
     static string Element(string ifc, string type, string name) => Regex.Match(ifc, @"=" + type + @"\('([^']+)',[^;]*'" + name + "'").Groups[1].Value;
+    static string At(string ifc, string id) => Regex.Match(ifc, "(?m)^" + id + "=(.*);\r?$").Groups[1].Value;
     static string Value(Plant3DPartData p, string name) => p.PropValues[p.PropNames.IndexOf(name)];
 
     [Fact]
@@ -173,11 +145,12 @@ TEXT at=0,2600,0 height=100 text=T-1
     public void Export_EachPartsClassPropertiesInsulationAndGeometryReachTheFile(bool showColor)
     {
         EllaVioGV.m_bShowColor = showColor;
+        EllaVioGV.ExportNestedEntities = true; // as SettingsView reads it
         Product(Plant3D);
-        Application.DocumentManager.Open(Save("a.dwg", Drawing));
+        Application.DocumentManager.Open(Save("a.dwg", Drawing + More));
         GeneralUtils.SelectAll(false);
 
-        string ifc = Write(Explode(Parts));
+        string ifc = Write(Explode());
 
         string pipe = Element(ifc, "IFCPIPESEGMENT", "Pipe"), insulation = Element(ifc, "IFCDISCRETEACCESSORY", "Pipe Insulation");
         Assert.NotEqual("", insulation);
@@ -190,6 +163,20 @@ TEXT at=0,2600,0 height=100 text=T-1
         Assert.Contains("IFCPROPERTYSINGLEVALUE('Size',$,IFCLABEL('4in'),$)", ifc);
         Assert.Contains("IFCPROPERTYSINGLEVALUE('Tag',$,IFCLABEL('T-1'),$)", ifc);
         Assert.Equal(showColor, Regex.IsMatch(ifc, @"=IFCSURFACESTYLERENDERING\(#\d+,0\.3,"));
+
+        // The elbow and its insulation turn a quarter about the placement's RefDirection, from the profile's
+        // centre on Axis x RefDirection: (-1,0,0) x (0,0,1) = (0,1,0), the elbow's start at 90 degrees.
+        var elbow = Regex.Matches(ifc, @"=IFCREVOLVEDAREASOLID\(#\d+,(#\d+),#\d+,([^)]+)\)").Cast<Match>().ToList();
+        Assert.Equal(2, elbow.Count);
+        Assert.All(elbow, m => Assert.Equal(Math.PI / 2, double.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture), 9));
+        Assert.All(elbow, m => Assert.Equal(new[] { "IFCCARTESIANPOINT((0.,0.,2000.))", "IFCDIRECTION((-1.,0.,0.))", "IFCDIRECTION((0.,0.,1.))" },
+            Regex.Matches(At(ifc, m.Groups[1].Value), @"#\d+").Cast<Match>().Select(a => At(ifc, a.Value))));
+        Assert.NotEqual("", Element(ifc, "IFCHEATEXCHANGER", "HeatExchanger")); // by its object class, equipment
+        Assert.NotEqual("", Element(ifc, "IFCBUILDINGELEMENTPROXY", "3DSOLID"));
+        Assert.DoesNotMatch(@"=IFCSWEPTDISKSOLID\(#\d+,50\.", ifc); // the plate's hole
+        var ids = Regex.Matches(ifc, @"=IFC\w+\('([0-9A-Za-z_$]{22})'").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+        Assert.Equal(2, Regex.Matches(ifc, @"=IFCPUMP\(").Count);
+        Assert.Equal(ids.Count, ids.Distinct().Count());
     }
 
     [Fact]
@@ -202,17 +189,9 @@ TEXT at=0,2600,0 height=100 text=T-1
             // ReportRunForFilesView.ProcessAllPlant: a drawing that is not open is read into a side database.
             var db = new Database(false, false);
             db.ReadDwgFile(Save(name, Drawing), FileOpenMode.OpenForReadAndAllShare, false, null);
-            // StartupSplash.SetAllIds (imode 2): each visible model-space entity through SetSelectionData.
             EllaVioGV._databaseIds.Clear();
-            var dbs = new DatabaseIds { db = db };
-            Autodesk.ProcessPower.DataLinks.DataLinksManager dlm = null;
-            GeneralUtils.SetDataLink(ref dlm);
-            using (var tr = db.TransactionManager.StartTransaction())
-                foreach (ObjectId id in (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead))[BlockTableRecord.ModelSpace], OpenMode.ForRead))
-                    if (((Entity)tr.GetObject(id, OpenMode.ForRead, false, true)).Visible)
-                        GeneralUtils.SetSelectionData(ref dbs, tr, dlm, id, true);
-            EllaVioGV._databaseIds.Add(dbs);
-            combined.AddRange(Explode(Parts)); // ProcessExport with bCombine: EllaVioGV.combinedbreps
+            new StartupSplashWorker(db).Run(); // StartupSplash(db, false): SetAllIds
+            combined.AddRange(Explode()); // ProcessExport with bCombine: EllaVioGV.combinedbreps
         }
 
         string ifc = Write(combined);
@@ -276,7 +255,7 @@ TEXT at=0,2600,0 height=100 text=T-1
         Assert.Equal(option, EllaVioGV._HatchPatternOptions);
 
         GeneralUtils.SelectAllAcad(false);
-        Assert.Equal(lines, Explode(Parts).Sum(b => b._curves.Count));
+        Assert.Equal(lines, Explode().Sum(b => b._curves.Count));
     }
     [Fact]
     public void TheChosenIfcUnitIsDeclaredAndScalesTheCoordinatesAndAMetreBoxStays()
@@ -286,7 +265,7 @@ TEXT at=0,2600,0 height=100 text=T-1
         EllaVioCurrentGlobalVars.SetUnitMultiplier(2);
         Application.DocumentManager.Open(Save("a.dwg", Drawing));
         GeneralUtils.SelectAll(false);
-        string ifc = Write(Explode(Parts));
+        string ifc = Write(Explode());
         Assert.Contains("IFCSIUNIT(*,.LENGTHUNIT.,$,.METRE.)", ifc);
         Assert.Matches(@"=IFCSWEPTDISKSOLID\(#\d+,0\.057,", ifc);
 
@@ -294,6 +273,6 @@ TEXT at=0,2600,0 height=100 text=T-1
         EllaVioCurrentGlobalVars.SetUnitMultiplier(0);
         Application.DocumentManager.Open(Save("m.dwg", "ENTITY class=AcPpDb3dEquipment PnPClassName=Pump {\n  SOLID box=1,0.5,0.25\n}\n"));
         GeneralUtils.SelectAll(false);
-        Assert.Equal(6, Regex.Matches(Write(Explode(Parts)), @"=IFCFACE\(").Count);
+        Assert.Equal(6, Regex.Matches(Write(Explode()), @"=IFCFACE\(").Count);
     }
 }

@@ -2411,13 +2411,25 @@ namespace EllaVio.Views
         {
             try
             {
+                // Only the first element keeps the part's Guid, as a GlobalId is unique in the file;
+                // the others take the part's data without it.
+                Plant3DPartData part = plnt;
+                Plant3DPartData others = new Plant3DPartData
+                {
+                    Red = plnt.Red, Green = plnt.Green, Blue = plnt.Blue, Normal = plnt.Normal, Perp = plnt.Perp, IsStructural = plnt.IsStructural,
+                    IsOnLockedLayer = plnt.IsOnLockedLayer, IsPlant3d = plnt.IsPlant3d, IsBlock = plnt.IsBlock, InsulationDiameter = plnt.InsulationDiameter,
+                    Transparency = plnt.Transparency, PropNames = plnt.PropNames, PropValues = plnt.PropValues, PnPClassName = plnt.PnPClassName,
+                    StartPt = plnt.StartPt, EndPt = plnt.EndPt, Mat = plnt.Mat, StructuralName = plnt.StructuralName, ObjectId = plnt.ObjectId,
+                    ExtendedType = plnt.ExtendedType, XDATAListCol = plnt.XDATAListCol
+                };
                 foreach (List<StringCollection> objData1 in objData5)
                 {
                     if (objData1.Count == 0)
                     {
                         continue;
                     }
-                    AddOneEnt(objData1, entNames, plnt, ref icount, id, ref iadded);
+                    AddOneEnt(objData1, entNames, part, ref icount, id, ref iadded);
+                    part = others;
                 }
             }
             catch { }
@@ -2615,7 +2627,8 @@ namespace EllaVio.Views
         /// AddInsulation; with nested export, a group whose block has an XDATA entry of the part
         /// (BlockName) becomes its own part (SetNewPart), and the rest become one brep per group
         /// or one combined brep. Insulation groups are dropped when insulation is off. The XDATA
-        /// entries are used up here, so the part itself is not classed by them.
+        /// entries that name a block are used up here, so the part itself is not classed by them;
+        /// the others (a plain entity's XDATA) stay with the part.
         /// </summary>
         private void ExplodeInDBX(MgExplodedSolids mgExplode, Plant3DPartData plnt, ObjectId id)
         {
@@ -2629,8 +2642,8 @@ namespace EllaVio.Views
                         plnt.InsulationDiameter, ref _insulationIdices);
             List<List<StringCollection>> objData5 = new List<List<StringCollection>>();
             mgExplode.ConvertFromMgdClass5(ref objData5);
-            List<XDATAList> nested = plnt.XDATAListCol;
-            plnt.XDATAListCol = new List<XDATAList>();
+            List<XDATAList> nested = plnt.XDATAListCol.FindAll(x => x.BlockName.Length > 0);
+            plnt.XDATAListCol = plnt.XDATAListCol.FindAll(x => x.BlockName.Length == 0);
 
             List<StringCollection> cylinders = new List<StringCollection>();
             bool bPipe = plnt.ExtendedType.Equals("PIPE", StringComparison.OrdinalIgnoreCase);
@@ -2751,7 +2764,7 @@ namespace EllaVio.Views
 
                         // Dropping anonymous names can shorten the list. The count test below then
                         // fails, and every non-empty group becomes its own brep carrying the
-                        // parent's data.
+                        // parent's data (its Guid only on the first).
                         if (_NotVisiblesubpartNames.Count > 0 && plnt.XDATAListCol.Count > 0)
                         {
                             // see if we can match a full plant3d part.
@@ -2825,7 +2838,7 @@ namespace EllaVio.Views
                             else
                             {
                                 // One brep per non-empty group, all carrying the parent part's
-                                // data.
+                                // data (its Guid only on the first).
                                 AddMultipleEnts(objData5, _subpartNames, plnt, id, ref iadded);
                             }
                         }

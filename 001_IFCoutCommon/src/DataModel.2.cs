@@ -63,6 +63,11 @@ namespace IFCoutCommon
     public class IFCHalfCylinder : IFCSurface
     {
         public bool _isReducer = false;
+        /// <summary>
+        /// The face's two end arcs, each with centre Pt1, start Pt2, end Pt3 and its sweep
+        /// Angle2 - Angle1 counter-clockwise about the unit Normal.
+        /// </summary>
+        public List<CEArc> _curves = new List<CEArc>();
     }
     public class IFCFlatPlane: IFCSurface
     {

@@ -539,12 +539,12 @@ namespace IFCoutCommon
             }
         }
        /// <summary>
-       /// The profile polyline is revolved a full 2 pi about the local X axis. zaxis becomes the
-       /// placement Axis and xaxis its RefDirection, and the origin pt1 is rounded first.
+       /// The profile polyline is revolved by angle, a full 2 pi unless given, about the local X
+       /// axis. zaxis becomes the placement Axis and xaxis its RefDirection, and the origin pt1 is
+       /// rounded first.
        /// </summary>
-       protected  IfcRevolvedAreaSolid GetRevolvedSolid(VectorXYZ xaxis, VectorXYZ zaxis, List<PointXYZ> Profile, PointXYZ pt1)
+       protected  IfcRevolvedAreaSolid GetRevolvedSolid(VectorXYZ xaxis, VectorXYZ zaxis, List<PointXYZ> Profile, PointXYZ pt1, double angle = 2 * Math.PI)
         {
-            double angle = 2 * PI;
 
             List<IfcCartesianPoint> Points = new List<IfcCartesianPoint>();
             foreach (PointXYZ pt in Profile)
@@ -568,9 +568,18 @@ namespace IFCoutCommon
             pol.ProfileType = IfcProfileTypeEnum.AREA;
             return new IfcRevolvedAreaSolid(pol, pl, a1, angle);
         }
+        /// <summary>
+        /// The rectangle from the first arc's centre along the axis to the second arc's centre,
+        /// radius wide, is revolved about the axis through the first arc's sweep from its start
+        /// point: local X is the arc normal, local Y the start direction.
+        /// </summary>
         protected void ExportHalfCylinder(IFCHalfCylinder cy)
         {
-
+            CEArc a = cy._curves[0];
+            VectorXYZ n = a.Normal, s = new VectorXYZ(a.Pt2.x - a.Pt1.x, a.Pt2.y - a.Pt1.y, a.Pt2.z - a.Pt1.z);
+            double h = (cy._curves[1].Pt1.x - a.Pt1.x) * n.x + (cy._curves[1].Pt1.y - a.Pt1.y) * n.y + (cy._curves[1].Pt1.z - a.Pt1.z) * n.z;
+            List<PointXYZ> Points = new List<PointXYZ> { new PointXYZ(), new PointXYZ(h, 0, 0), new PointXYZ(h, a.CalculatedRadius, 0), new PointXYZ(0, a.CalculatedRadius, 0), new PointXYZ() };
+            AddShape(GetRevolvedSolid(n, new VectorXYZ(n.y * s.z - n.z * s.y, n.z * s.x - n.x * s.z, n.x * s.y - n.y * s.x), Points, a.Pt1, a.Angle2 - a.Angle1), SolidModel);
         }
         protected void ExportExtenalSurface(IFCExternalSurface extsur)
         {

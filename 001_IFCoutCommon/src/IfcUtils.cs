@@ -67,7 +67,7 @@ namespace IFCoutCommon
             _db = new DatabaseIfc(true, _ReleaseVersion);
             // The tolerance is set before any entity exists, so every point and direction made
             // later uses it.
-            _db.Tolerance = RoundVal;
+            _db.Tolerance = Math.Pow(10, -RoundVal);
             // The file name without its extension names both the building and the project. For
             // example, "C:\out\Unit7.ifc" gives "Unit7".
             string sPart = Path.GetFileNameWithoutExtension(_sFile);

@@ -31,9 +31,9 @@ namespace IFCoutCommon
             _ReleaseVersion = release;
             _iCounter = 0;
             _db = new DatabaseIfc(true, release);
-            // The database tolerance comes from RoundVal, so geometry that differs by less than
-            // that amount may be treated as coincident.
-            _db.Tolerance = (double)RoundVal;
+            // The database tolerance is the precision of RoundVal decimals, so geometry that
+            // differs by less than that amount may be treated as coincident.
+            _db.Tolerance = Math.Pow(10, -RoundVal);
            
             string projname = Path.GetFileNameWithoutExtension(_sFile);
             _building = new IfcBuilding(_db, projname);

@@ -62,8 +62,8 @@ namespace IFCout_AS.Models
         /// <summary>
         /// Copies everything into the writer's own types: planes with their inner contours, every
         /// body of _Multiplanes, the solids, the curves, the texts, the tessellations and the part
-        /// data with its features (holes, fillets, grid lines). Half cylinders keep only their
-        /// flags, which is all the writer reads of them.
+        /// data with its features (holes, fillets, grid lines). Half cylinders keep their flags and
+        /// their two arcs.
         /// </summary>
         public static implicit operator IFCoutCommon.BrepSimpleClone(BrepSimpleClone b)
         {
@@ -73,7 +73,7 @@ namespace IFCout_AS.Models
             r._spheres = b._spheres.Select(Cvt).ToList();
             r._toruses = b._toruses.Select(Cvt).ToList();
             r._cones = b._cones.Select(Cvt).ToList();
-            r._halfCylinders = b._halfCylinders.Select(h => Surface(new IFCoutCommon.IFCHalfCylinder { _isReducer = h._isReducer }, h)).ToList();
+            r._halfCylinders = b._halfCylinders.Select(h => Surface(new IFCoutCommon.IFCHalfCylinder { _isReducer = h._isReducer, _curves = h._curves.OfType<CircularArc3d>().Select(Cvt).ToList() }, h)).ToList();
             r._cylinders = b._cylinders.Select(c => Surface(new IFCoutCommon.IFCCylinder { Radius = c.Radius, startPt = Cvt(c.startPt), endPt = Cvt(c.endPt) }, c)).ToList();
             r._curves = b._curves.Select(Cvt).Where(c => c != null).ToList();
             r._tesselates = b._tesselates.Select(t => Surface(new IFCoutCommon.IFCTessellate { _AllPoints = t._AllPoints.Select(l => l.Select(Cvt).ToList()).ToList() }, t)).ToList();
@@ -97,6 +97,13 @@ namespace IFCout_AS.Models
         private static IFCoutCommon.VectorXYZ Cvt(Vector3d v)
         {
             return new IFCoutCommon.VectorXYZ(v.X, v.Y, v.Z);
+        }
+        /// <summary>
+        /// Centre, start and end point, and the sweep counter-clockwise about the unit normal.
+        /// </summary>
+        private static IFCoutCommon.CEArc Cvt(CircularArc3d a)
+        {
+            return new IFCoutCommon.CEArc { Pt1 = Cvt(a.Center), Pt2 = Cvt(a.StartPoint), Pt3 = Cvt(a.EndPoint), Angle1 = a.StartAngle, Angle2 = a.EndAngle, CalculatedRadius = a.Radius, Normal = Cvt(a.Normal), Perp = Cvt(a.ReferenceVector) };
         }
         private static T Surface<T>(T s, IFCSurface from) where T : IFCoutCommon.IFCSurface
         {

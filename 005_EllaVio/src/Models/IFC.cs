@@ -590,6 +590,33 @@ namespace EllaVio.Models
             }
             ret.Texts = textlist;
         }
+
+        private static void CvtHalfCylinder(BrepSimpleClone brep, ref IFCoutCommon.BrepSimpleClone ret)
+        {
+            List<IFCoutCommon.IFCHalfCylinder> lst = new List<IFCoutCommon.IFCHalfCylinder>();
+            foreach (IFCHalfCylinder hc in brep._halfCylinders)
+            {
+                IFCoutCommon.IFCHalfCylinder lifc = new IFCoutCommon.IFCHalfCylinder();
+                lifc._isReducer = hc._isReducer;
+                // Each arc gives its centre, start and end point, and its sweep counter-clockwise
+                // about its unit normal.
+                foreach (CircularArc3d arc in hc._curves)
+                {
+                    IFCoutCommon.CEArc larc = new IFCoutCommon.CEArc();
+                    larc.Pt1 = new IFCoutCommon.PointXYZ(arc.Center.X, arc.Center.Y, arc.Center.Z);
+                    larc.Pt2 = new IFCoutCommon.PointXYZ(arc.StartPoint.X, arc.StartPoint.Y, arc.StartPoint.Z);
+                    larc.Pt3 = new IFCoutCommon.PointXYZ(arc.EndPoint.X, arc.EndPoint.Y, arc.EndPoint.Z);
+                    larc.Angle1 = arc.StartAngle;
+                    larc.Angle2 = arc.EndAngle;
+                    larc.CalculatedRadius = arc.Radius;
+                    larc.Normal = new IFCoutCommon.VectorXYZ(arc.Normal.X, arc.Normal.Y, arc.Normal.Z);
+                    larc.Perp = new IFCoutCommon.VectorXYZ(arc.ReferenceVector.X, arc.ReferenceVector.Y, arc.ReferenceVector.Z);
+                    lifc._curves.Add(larc);
+                }
+                lst.Add(lifc);
+            }
+            ret._halfCylinders = lst;
+        }
         #endregion
 
         public static explicit operator IFCoutCommon.BrepSimpleClone(BrepSimpleClone brep)
@@ -597,8 +624,7 @@ namespace EllaVio.Models
             IFCoutCommon.BrepSimpleClone ret = new IFCoutCommon.BrepSimpleClone(brep.entNames, brep.iEllipCylinder, brep.Name, brep.RED, brep.BLUE, brep.GREEN, brep._iFaceCount);
             ret._IsInsulation = brep._IsInsulation;
             // Each list is converted only when it has items. An empty list leaves the target field
-            // as the IFCoutCommon constructor set it. _halfCylinders and _nurbSurfaces are not
-            // converted here.
+            // as the IFCoutCommon constructor set it. _nurbSurfaces are not converted here.
             if(brep._tesselates.Count > 0)
             {
                 CvtTesselate(brep, ref ret);            
@@ -634,6 +660,10 @@ namespace EllaVio.Models
             if (brep._externalSurfaces.Count > 0) 
             {
                 CvtErnalSurface(brep, ref ret);
+            }
+            if (brep._halfCylinders.Count > 0)
+            {
+                CvtHalfCylinder(brep, ref ret);
             }
             // Part data is always converted, even for an object with no faces.
             CvtPlant3DPartData(brep, ref ret);

@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Autodesk.AutoCAD.ApplicationServices.Core;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.ProjectManager;
+using EllaVio.HelperClasses;
+using EllaVio.Models;
+using Xunit;
+using IFC = IFCoutCommon;
+
+/// <summary>What the writer once lost or misnamed: the parts as the record readers leave them, through the
+/// plug-in's conversion and EntryPoint called as StartupSplash.GenerateIFC calls it (mode 0).</summary>
+public class WriterTests
+{
+    static string Write(IFC.ExportedPropertyMode mode, params BrepSimpleClone[] breps)
+    {
+        string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ifc");
+        var ep = new IFC.EntryPoint(0, file, IFC.IFCVersion.IFC4, false);
+        ep.SetExportedPropertyMode(mode);
+        ep.GenerateIFCModelAll(new List<IFC.Point3D>(), false);
+        foreach (var b in breps)
+            ep.GenerateIFCModel((IFC.BrepSimpleClone)b, false);
+        Assert.True(ep.CreateTheIFCFile());
+        string text = File.ReadAllText(file);
+        File.Delete(file);
+        return text;
+    }
+
+    static BrepSimpleClone Part(string cls) => new BrepSimpleClone { _plnt = new Plant3DPartData { PnPClassName = cls } };
+
+    [Fact]
+    public void AHalfRoundTroughIsRevolvedThroughItsArcAtTheFilesPrecision()
+    {
+        var trough = Part("3DSOLID");
+        var hc = new IFCHalfCylinder { _surfaceType = SurfaceType.HalfCylinder };
+        // StartupSplash.AddHalfCylinder: the two three-point arcs of the record
+        hc._curves.Add(new CircularArc3d(new Point3d(0, -50, 0), new Point3d(0, 0, -50), new Point3d(0, 50, 0)));
+        hc._curves.Add(new CircularArc3d(new Point3d(1000, -50, 0), new Point3d(1000, 0, -50), new Point3d(1000, 50, 0)));
+        trough.AddToHalfCylinders(hc);
+
+        string ifc = Write(IFC.ExportedPropertyMode.Component, trough);
+
+        // the 1000 long, 50 wide rectangle from the axis, swept half a turn from -Y about +X
+        Assert.Matches(@"=IFCREVOLVEDAREASOLID\(#\d+,#\d+,#\d+,3\.14159", ifc);
+        Assert.Matches(@"=IFCCARTESIANPOINT\(\(1000\.,50\.,0\.\)\)", ifc);
+        Assert.Matches(@"=IFCDIRECTION\(\(0\.,0\.,-50\.\)\)", ifc);
+        Assert.Contains("=IFCGEOMETRICREPRESENTATIONCONTEXT($,'Model',3,1.E-05,", ifc);
+    }
+}

@@ -581,9 +581,21 @@ namespace IFCoutCommon
             List<PointXYZ> Points = new List<PointXYZ> { new PointXYZ(), new PointXYZ(h, 0, 0), new PointXYZ(h, a.CalculatedRadius, 0), new PointXYZ(0, a.CalculatedRadius, 0), new PointXYZ() };
             AddShape(GetRevolvedSolid(n, new VectorXYZ(n.y * s.z - n.z * s.y, n.z * s.x - n.x * s.z, n.x * s.y - n.y * s.x), Points, a.Pt1, a.Angle2 - a.Angle1), SolidModel);
         }
+        /// <summary>
+        /// The boundary points become one closed polyline, the first point repeated at the end, in
+        /// a curve set of its own.
+        /// </summary>
         protected void ExportExtenalSurface(IFCExternalSurface extsur)
         {
-
+            List<IfcCartesianPoint> Points = new List<IfcCartesianPoint>();
+            foreach (PointXYZ pt in extsur._points)
+            {
+                IfcCartesianPoint cpt = null;
+                GetPointFromList(ref cpt, new PointXYZ(pt.x, pt.y, pt.z));
+                Points.Add(cpt);
+            }
+            Points.Add(Points[0]);
+            AddShape(new IfcGeometricCurveSet(new List<IfcGeometricSetSelect> { new IfcPolyline(Points) }), "GeometricCurveSet");
         }
 
         /// <summary>

@@ -1158,8 +1158,8 @@ namespace IFCoutCommon
 
             try
             {
-                // Whenever the part has any curves, this block returns at its end. The
-                // external-surface grid and the text export below then never run for that part.
+                // Whenever the part has any curves, this block returns at its end. The text
+                // export below then never runs for that part.
                 if (_brepSimpleClone._curves.Count > 0)
                 {
                     List<IfcGeometricSetSelect> setsSelect = new List<IfcGeometricSetSelect>();
@@ -1248,39 +1248,10 @@ namespace IFCoutCommon
 
             try
             {
-                // External-surface points are joined in pairs to form a grid of separate segments.
-                if (_brepSimpleClone._externalSurfaces.Count > 0 )
+                // Texts are exported only when the part has no external surfaces, whose outlines
+                // ExportExtenalSurface has written.
+                if (_brepSimpleClone._externalSurfaces.Count == 0)
                 {
-                    List<IfcPolyline> lines = new List<IfcPolyline>();
-
-                    foreach (IFCExternalSurface junk in _brepSimpleClone._externalSurfaces)
-                    {
-                        // The index steps by 2, so each pair of points makes one segment. With 4
-                        // points the segments are 0-1 and 2-3.
-                        for (int i = 0; i < junk._points.Count; i += 2)
-                        {
-                            PointXYZ start = junk._points[i];
-                            // If the last point has no partner, it is joined back to the first
-                            // point. With 5 points the segments are 0-1, 2-3 and 4-0.
-                            PointXYZ end = junk._points[(i >= (junk._points.Count - 1)) ? 0 : (i + 1)];
-
-                            IfcCartesianPoint lStart = null;
-                            GetPointFromList(ref lStart,new PointXYZ(start.x,start.y,start.z));
-                            IfcCartesianPoint lEnd = null;
-                            GetPointFromList(ref lEnd, new PointXYZ(end.x, end.y, end.z));
-
-                            IfcPolyline line = new IfcPolyline(lStart, lEnd);
-                            lines.Add(line);
-                        }
-                    }
-
-                    IfcGeometricCurveSet crst = new IfcGeometricCurveSet(lines);
-                    AddShape(crst, "GRID");
-                }
-                else
-                {
-
-                    // Texts are exported only when the part has no external surfaces.
                     foreach (CEText one in _brepSimpleClone.Texts)
                     {
                         CreateText(one);

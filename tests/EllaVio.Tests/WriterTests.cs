@@ -50,4 +50,18 @@ public class WriterTests
         Assert.Matches(@"=IFCDIRECTION\(\(0\.,0\.,-50\.\)\)", ifc);
         Assert.Contains("=IFCGEOMETRICREPRESENTATIONCONTEXT($,'Model',3,1.E-05,", ifc);
     }
+
+    [Fact]
+    public void AHatchsBoundaryIsWrittenClosedBesideItsPatternLines()
+    {
+        var hatch = Part("HATCH");
+        var surf = new IFCExternalSurface();
+        surf._AllPoints.AddRange(new[] { new PointXYZ(0, 0, 0), new PointXYZ(10, 0, 0), new PointXYZ(10, 10, 0), new PointXYZ(0, 10, 0) });
+        hatch._externalSurfaces.Add(surf);
+        hatch._curves.Add(new CELine { StartPt = new PointXYZ(0, 5, 0), EndPt = new PointXYZ(10, 5, 0) });
+
+        string ifc = Write(IFC.ExportedPropertyMode.Component, hatch);
+
+        Assert.Matches(@"=IFCPOLYLINE\(\((#\d+),#\d+,#\d+,#\d+,\1\)\)", ifc);
+    }
 }

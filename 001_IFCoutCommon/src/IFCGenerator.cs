@@ -280,6 +280,8 @@ namespace IFCoutCommon
             for (int i = 0; i < _PropData.Count; i++)
             {
                 string currentprop = _PropData[i].Property;
+                // A property renamed in the settings is written under its new name.
+                string name = _PropData[i].ModifiedProperty.Length > 0 ? _PropData[i].ModifiedProperty : currentprop;
                 for (int j = 0; j < _currentPart.PropNames.Count; j++)
                 {
                     if (_currentPart.PropNames[j].Trim().Equals(currentprop.Trim()))
@@ -289,12 +291,12 @@ namespace IFCoutCommon
                         {
                             if (value.Length > 0)
                             {
-                                iprop.AddProperty(new IfcPropertySingleValue(_db, currentprop, value));
+                                iprop.AddProperty(new IfcPropertySingleValue(_db, name, value));
                             }
                         }
                         else
                         {
-                            iprop.AddProperty(new IfcPropertySingleValue(_db, currentprop, value));
+                            iprop.AddProperty(new IfcPropertySingleValue(_db, name, value));
                         }
                         break;
                     }

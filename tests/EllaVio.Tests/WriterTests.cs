@@ -64,4 +64,41 @@ public class WriterTests
 
         Assert.Matches(@"=IFCPOLYLINE\(\((#\d+),#\d+,#\d+,#\d+,\1\)\)", ifc);
     }
+
+    [Fact]
+    public void StandardModeWritesAPropertyRenamedInSettingsUnderItsNewName()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        Directory.CreateDirectory(dir);
+        PlantApplication.CurrentProject = new PlantProject("P", dir);
+        Application.SetSystemVariable("ACADPREFIX", @"C:\Program Files\Autodesk\AutoCAD Plant 3D 2024\");
+        EllaVioGV.bCadTypeSet = false;
+        GeneralUtils.SetAcadType();
+        File.WriteAllText(Path.Combine(dir, "a.dwg"), "ENTITY class=AcPpDb3dPipe PnPClassName=Pipe Size=4in {\n  SOLID cylinder=57,1000\n}\n");
+        Application.DocumentManager.Open(Path.Combine(dir, "a.dwg"));
+        // SettingsView: Size is exported and renamed by the Modify button
+        EllaVioGV._ExportedPropertyMode = ExportedPropertyMode.Standard;
+        EllaVioGV.PropertyList.Clear();
+        EllaVioGV.PropertyList.Add(new PropData { Property = "Size", ModifiedProperty = "Nominal size" });
+        try
+        {
+            GeneralUtils.SelectAll(false);
+            var pipe = new BrepSimpleClone { _plnt = EllaVioGV._databaseIds.SelectMany(d => d._Plants).Single() };
+            pipe.AddToCylinders(new IFCCylinder { startPt = Point3d.Origin, endPt = new Point3d(0, 0, 1000), Radius = 57 });
+
+            string ifc = Write(IFC.ExportedPropertyMode.Standard, pipe);
+
+            Assert.Contains("IFCPROPERTYSINGLEVALUE('Nominal size',$,IFCLABEL('4in'),$)", ifc);
+            Assert.DoesNotContain("'Size'", ifc);
+        }
+        finally
+        {
+            EllaVioGV._ExportedPropertyMode = ExportedPropertyMode.Component;
+            EllaVioGV.PropertyList.Clear();
+            Application.DocumentManager.CloseAll();
+            PlantApplication.CurrentProject = null;
+            EllaVioGV._databaseIds.Clear();
+            EllaVioGV.bCadTypeSet = false;
+        }
+    }
 }

@@ -215,6 +215,18 @@ public class ExportTests : IDisposable
     }
 
     [Fact]
+    public void TabbedModeWritesAPropertyRenamedInSettingsUnderItsNewName()
+    {
+        EllaVioGV._ExportedPropertyMode = ExportedPropertyMode.Tabbed;
+        var tab = new CustomizedProps { Name = "Steel", OrignalName = "BEAM" };
+        tab._PropData.Add(new PropData { Property = "System Length", ModifiedProperty = "Length", ClassName = "BEAM" }); // SettingsView's Modify button
+        EllaVioGV._customProps.Add(tab);
+        Drawing();
+
+        Assert.Equal(new[] { "Steel/Length" }, Props(Write(Collect()), "IFCBEAM").Keys);
+    }
+
+    [Fact]
     public void AnElbowsTorusIsKeptAsAPartialTorus()
     {
         var elbow = new Solid3d();

@@ -775,6 +775,12 @@ namespace EllaVio.HelperClasses
                     foreach (var pd in EllaVioGV.PropertyList)
                         if (!names.Contains(pd.Property)) names.Add(pd.Property);
                     vals = dlm.GetProperties(id, names, true);
+                    // A property renamed in the settings is written under its new name.
+                    for (var k = 0; k < names.Count; k++)
+                    {
+                        var pd = EllaVioGV.PropertyList.FirstOrDefault(p => p.Property == names[k]);
+                        if (pd?.ModifiedProperty.Length > 0) names[k] = pd.ModifiedProperty;
+                    }
                 }
                 else
                 {

@@ -46,6 +46,8 @@ public class WriterTests : IDisposable
         return File.ReadAllText(file);
     }
 
+    static string Line(string ifc, string id) => Regex.Match(ifc, "(?m)^" + id + "=(.*);").Groups[1].Value;
+
     [Fact]
     public void AHalfRoundTroughIsRevolvedThroughItsArcAtTheFilesPrecision()
     {
@@ -57,5 +59,14 @@ public class WriterTests : IDisposable
         Assert.Matches(@"=IFCREVOLVEDAREASOLID\(#\d+,#\d+,#\d+,3\.14159", ifc);
         Assert.Matches(@"=IFCCARTESIANPOINT\(\(1000\.,50\.,0\.\)\)", ifc);
         Assert.Contains("=IFCGEOMETRICREPRESENTATIONCONTEXT($,'Model',3,1.E-05,", ifc);
+    }
+
+    [Fact]
+    public void AnEllipseKeepsItsMajorAxisDirection()
+    {
+        string ifc = Write(new Ellipse(Point3d.Origin, Vector3d.ZAxis, new Vector3d(0, 100, 0), 0.5, 0, 2 * Math.PI));
+
+        var placement = Regex.Match(Line(ifc, Regex.Match(ifc, @"=IFCELLIPSE\((#\d+),100\.,50\.\)").Groups[1].Value), @"#\d+,#\d+,(#\d+)");
+        Assert.Equal("IFCDIRECTION((0.,1.,0.))", Line(ifc, placement.Groups[1].Value));
     }
 }

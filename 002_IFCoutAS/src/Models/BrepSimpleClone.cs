@@ -191,7 +191,7 @@ namespace IFCout_AS.Models
         /// <summary>
         /// Lines, arcs, circles and ellipses, the curves the parsers make; any other gives null. A
         /// set normal is made unit length and given a perpendicular, the reference direction of
-        /// the curve's placement.
+        /// the curve's placement; an ellipse's is its major axis.
         /// </summary>
         private static IFCoutCommon.CECurve Cvt(CECurve c)
         {
@@ -212,6 +212,8 @@ namespace IFCout_AS.Models
                 r.Normal = Cvt(n.GetNormal());
                 r.Perp = Cvt(n.GetNormal().GetPerpendicularVector());
             }
+            if (c is CEEllipse el)
+                r.Perp = Cvt(new Vector3d(el.MajorAxis.x, el.MajorAxis.y, el.MajorAxis.z).GetNormal());
             return Curve(r, c);
         }
 

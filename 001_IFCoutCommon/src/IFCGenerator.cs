@@ -280,6 +280,8 @@ namespace IFCoutCommon
             for (int i = 0; i < _PropData.Count; i++)
             {
                 string currentprop = _PropData[i].Property;
+                // A property renamed in the settings is written under its new name.
+                string name = _PropData[i].ModifiedProperty.Length > 0 ? _PropData[i].ModifiedProperty : currentprop;
                 for (int j = 0; j < _currentPart.PropNames.Count; j++)
                 {
                     if (_currentPart.PropNames[j].Trim().Equals(currentprop.Trim()))
@@ -289,12 +291,12 @@ namespace IFCoutCommon
                         {
                             if (value.Length > 0)
                             {
-                                iprop.AddProperty(new IfcPropertySingleValue(_db, currentprop, value));
+                                iprop.AddProperty(new IfcPropertySingleValue(_db, name, value));
                             }
                         }
                         else
                         {
-                            iprop.AddProperty(new IfcPropertySingleValue(_db, currentprop, value));
+                            iprop.AddProperty(new IfcPropertySingleValue(_db, name, value));
                         }
                         break;
                     }
@@ -539,12 +541,12 @@ namespace IFCoutCommon
             }
         }
        /// <summary>
-       /// The profile polyline is revolved a full 2 pi about the local X axis. zaxis becomes the
-       /// placement Axis and xaxis its RefDirection, and the origin pt1 is rounded first.
+       /// The profile polyline is revolved by angle, a full 2 pi unless given, about the local X
+       /// axis. zaxis becomes the placement Axis and xaxis its RefDirection, and the origin pt1 is
+       /// rounded first.
        /// </summary>
-       protected  IfcRevolvedAreaSolid GetRevolvedSolid(VectorXYZ xaxis, VectorXYZ zaxis, List<PointXYZ> Profile, PointXYZ pt1)
+       protected  IfcRevolvedAreaSolid GetRevolvedSolid(VectorXYZ xaxis, VectorXYZ zaxis, List<PointXYZ> Profile, PointXYZ pt1, double angle = 2 * Math.PI)
         {
-            double angle = 2 * PI;
 
             List<IfcCartesianPoint> Points = new List<IfcCartesianPoint>();
             foreach (PointXYZ pt in Profile)
@@ -568,13 +570,34 @@ namespace IFCoutCommon
             pol.ProfileType = IfcProfileTypeEnum.AREA;
             return new IfcRevolvedAreaSolid(pol, pl, a1, angle);
         }
+        /// <summary>
+        /// The rectangle from the first arc's centre along the axis to the second arc's centre,
+        /// radius wide, is revolved about the axis through the first arc's sweep from its start
+        /// point: local X is the arc normal, local Y the start direction.
+        /// </summary>
         protected void ExportHalfCylinder(IFCHalfCylinder cy)
         {
-
+            CEArc a = cy._curves[0];
+            VectorXYZ n = a.Normal, s = new VectorXYZ(a.Pt2.x - a.Pt1.x, a.Pt2.y - a.Pt1.y, a.Pt2.z - a.Pt1.z);
+            double h = (cy._curves[1].Pt1.x - a.Pt1.x) * n.x + (cy._curves[1].Pt1.y - a.Pt1.y) * n.y + (cy._curves[1].Pt1.z - a.Pt1.z) * n.z;
+            List<PointXYZ> Points = new List<PointXYZ> { new PointXYZ(), new PointXYZ(h, 0, 0), new PointXYZ(h, a.CalculatedRadius, 0), new PointXYZ(0, a.CalculatedRadius, 0), new PointXYZ() };
+            AddShape(GetRevolvedSolid(n, new VectorXYZ(n.y * s.z - n.z * s.y, n.z * s.x - n.x * s.z, n.x * s.y - n.y * s.x), Points, a.Pt1, a.Angle2 - a.Angle1), SolidModel);
         }
+        /// <summary>
+        /// The boundary points become one closed polyline, the first point repeated at the end, in
+        /// a curve set of its own.
+        /// </summary>
         protected void ExportExtenalSurface(IFCExternalSurface extsur)
         {
-
+            List<IfcCartesianPoint> Points = new List<IfcCartesianPoint>();
+            foreach (PointXYZ pt in extsur._points)
+            {
+                IfcCartesianPoint cpt = null;
+                GetPointFromList(ref cpt, new PointXYZ(pt.x, pt.y, pt.z));
+                Points.Add(cpt);
+            }
+            Points.Add(Points[0]);
+            AddShape(new IfcGeometricCurveSet(new List<IfcGeometricSetSelect> { new IfcPolyline(Points) }), "GeometricCurveSet");
         }
 
         /// <summary>

@@ -14,6 +14,8 @@ using Newtonsoft.Json;
 using System.Net;
 using Microsoft.Win32;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("IFCoutCommon.Tests")]
+
 namespace IFCoutCommon
 {
     public static class EllaVioGV
@@ -38,9 +40,10 @@ namespace IFCoutCommon
             {
                 string route = _sky;
 
-                // The Language section's Endpoint value, when set, points the call at another service.
+                // The Translator section's Endpoint value, when set, points the call at another service
+                // (a section of its own, which LanguageView's OK does not delete).
                 string endpoint = "";
-                if (!ReadFromRegistry("Language", "Endpoint", ref endpoint))
+                if (!ReadFromRegistry("Translator", "Endpoint", ref endpoint))
                     endpoint = "https://api.cognitive.microsofttranslator.com";
 
                 string path = "/translate?api-version=3.0&to=" + route;
@@ -114,7 +117,11 @@ namespace IFCoutCommon
             string sResp = string.Empty;
             string toLan = _sky;
             string fromLan = "en";
-            string url = string.Format("https://translate.googleapis.com/translate_a/single?client=gtx&sl=" + fromLan + "&tl=" + toLan + "&dt=t&q=" + HttpUtility.UrlEncode(word));
+            // The same Endpoint setting as TranslateText's points this call at another service too.
+            string host = "";
+            if (!ReadFromRegistry("Translator", "Endpoint", ref host))
+                host = "https://translate.googleapis.com";
+            string url = string.Format(host + "/translate_a/single?client=gtx&sl=" + fromLan + "&tl=" + toLan + "&dt=t&q=" + HttpUtility.UrlEncode(word));
 
             WebClient webClient = new WebClient
             {
@@ -323,9 +330,10 @@ namespace IFCoutCommon
             try
             {
                 var translations = new List<Translation>();
-                // The Language section's Endpoint value, when set, points the call at another service.
+                // The Translator section's Endpoint value, when set, points the call at another service
+                // (a section of its own, which LanguageView's OK does not delete).
                 string endpoint = "";
-                if (!ReadFromRegistry("Language", "Endpoint", ref endpoint))
+                if (!ReadFromRegistry("Translator", "Endpoint", ref endpoint))
                     endpoint = "https://api.cognitive.microsofttranslator.com";
                 string path = "/languages?api-version=3.0";
 

@@ -1,8 +1,9 @@
-// Stand-in for the online translation service (Translator Text API v3 shapes) that
-// IFCoutCommon's EllaVioGV.GetLanguages and EllaVioGV.TranslateText call: a local HTTP server on
-// 127.0.0.1:<port>, the port given on the command line.
+// Stand-in for the online translation services that IFCoutCommon's EllaVioGV.GetLanguages and
+// EllaVioGV.TranslateText call (Translator Text API v3 shapes), and the second one its fallback
+// EllaVioGV.TranslateText1 calls: a local HTTP server on 127.0.0.1:<port>, the port given on the command line.
 //   GET  /languages?api-version=3.0 -> {"translation":{"de":{"name":..,"nativeName":..,"dir":..},..}}
 //   POST /translate?api-version=3.0&to=xx with [{"Text":..},..] -> [{"translations":[{"text":..,"to":xx}]},..]
+//   GET  /translate_a/single?...&sl=en&tl=xx&q=phrase -> [[["translation","phrase"]],null,"en"] (one line)
 // Each text comes from the phrase list below (plug-in UI phrases); a phrase it lacks comes back unchanged.
 using System;
 using System.Collections.Generic;
@@ -77,7 +78,10 @@ namespace Translator
         {
             var request = ctx.Request;
             string route = request.HttpMethod + " " + request.Url.AbsolutePath.Trim('/');
-            if (request.QueryString["api-version"] != "3.0")
+            if (route == "GET translate_a/single")
+                Reply(ctx, 200, new JArray { new JArray { new JArray(Local(request.QueryString["tl"] ?? "", request.QueryString["q"]), request.QueryString["q"]) },
+                    null, request.QueryString["sl"] });
+            else if (request.QueryString["api-version"] != "3.0")
                 Reply(ctx, 400, new JObject { ["error"] = "api-version must be 3.0" });
             else if (route == "GET languages")
                 Reply(ctx, 200, new JObject { ["translation"] = new JObject(Languages.Select(l => new JProperty(l.Key,
@@ -85,22 +89,23 @@ namespace Translator
             else if (route == "POST translate")
             {
                 string to = request.QueryString["to"] ?? "";
-                var phrases = Languages.TryGetValue(to, out var language) ? language.Phrases : new Dictionary<string, string>();
                 var texts = JArray.Parse(new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd());
                 Reply(ctx, 200, new JArray(texts.Select(t =>
                 {
-                    string text = (string)t["Text"];
-                    string local = text != null && phrases.TryGetValue(text, out string found) ? found : text;
-                    return new JObject { ["translations"] = new JArray(new JObject { ["text"] = local, ["to"] = to }) };
+                    return new JObject { ["translations"] = new JArray(new JObject { ["text"] = Local(to, (string)t["Text"]), ["to"] = to }) };
                 })));
             }
             else
                 Reply(ctx, 404, new JObject { ["error"] = "no route " + route });
         }
 
+        // The phrase in language "to", or the phrase itself when the list has no entry for it.
+        static string Local(string to, string text) =>
+            text != null && Languages.TryGetValue(to, out var language) && language.Phrases.TryGetValue(text, out string found) ? found : text;
+
         static void Reply(HttpListenerContext ctx, int status, JToken body)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(body.ToString());
+            byte[] bytes = Encoding.UTF8.GetBytes(body.ToString(Newtonsoft.Json.Formatting.None));
             ctx.Response.StatusCode = status;
             ctx.Response.ContentType = "application/json; charset=utf-8";
             ctx.Response.ContentLength64 = bytes.Length;

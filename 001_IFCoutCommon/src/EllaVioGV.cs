@@ -40,11 +40,7 @@ namespace IFCoutCommon
             {
                 string route = _sky;
 
-                // The Translator section's Endpoint value, when set, points the call at another service
-                // (a section of its own, which LanguageView's OK does not delete).
-                string endpoint = "";
-                if (!ReadFromRegistry("Translator", "Endpoint", ref endpoint))
-                    endpoint = "https://api.cognitive.microsofttranslator.com";
+                string endpoint = Endpoint("https://api.cognitive.microsofttranslator.com");
 
                 string path = "/translate?api-version=3.0&to=" + route;
 
@@ -117,11 +113,7 @@ namespace IFCoutCommon
             string sResp = string.Empty;
             string toLan = _sky;
             string fromLan = "en";
-            // The same Endpoint setting as TranslateText's points this call at another service too.
-            string host = "";
-            if (!ReadFromRegistry("Translator", "Endpoint", ref host))
-                host = "https://translate.googleapis.com";
-            string url = string.Format(host + "/translate_a/single?client=gtx&sl=" + fromLan + "&tl=" + toLan + "&dt=t&q=" + HttpUtility.UrlEncode(word));
+            string url = string.Format(Endpoint("https://translate.googleapis.com") + "/translate_a/single?client=gtx&sl=" + fromLan + "&tl=" + toLan + "&dt=t&q=" + HttpUtility.UrlEncode(word));
 
             WebClient webClient = new WebClient
             {
@@ -295,6 +287,15 @@ namespace IFCoutCommon
             }
             catch { }
         }
+        /// <summary>
+        /// The Translator section's Endpoint value, when set, points a translation call at another
+        /// service (a section of its own, which LanguageView's OK does not delete); else outside.
+        /// </summary>
+        static string Endpoint(string outside)
+        {
+            string endpoint = "";
+            return ReadFromRegistry("Translator", "Endpoint", ref endpoint) ? endpoint : outside;
+        }
 
         /// <summary>
         /// Returns true only for a non-empty string; a missing key or value leaves csValue empty
@@ -330,11 +331,7 @@ namespace IFCoutCommon
             try
             {
                 var translations = new List<Translation>();
-                // The Translator section's Endpoint value, when set, points the call at another service
-                // (a section of its own, which LanguageView's OK does not delete).
-                string endpoint = "";
-                if (!ReadFromRegistry("Translator", "Endpoint", ref endpoint))
-                    endpoint = "https://api.cognitive.microsofttranslator.com";
+                string endpoint = Endpoint("https://api.cognitive.microsofttranslator.com");
                 string path = "/languages?api-version=3.0";
 
                 using (HttpClient httpClient = new HttpClient())

@@ -2146,14 +2146,8 @@ namespace EllaVio.Views
                 // Only the first element keeps the part's Guid, as a GlobalId is unique in the file;
                 // the others take the part's data without it.
                 Plant3DPartData part = plnt;
-                Plant3DPartData others = new Plant3DPartData
-                {
-                    Red = plnt.Red, Green = plnt.Green, Blue = plnt.Blue, Normal = plnt.Normal, Perp = plnt.Perp, IsStructural = plnt.IsStructural,
-                    IsOnLockedLayer = plnt.IsOnLockedLayer, IsPlant3d = plnt.IsPlant3d, IsBlock = plnt.IsBlock, InsulationDiameter = plnt.InsulationDiameter,
-                    Transparency = plnt.Transparency, PropNames = plnt.PropNames, PropValues = plnt.PropValues, PnPClassName = plnt.PnPClassName,
-                    StartPt = plnt.StartPt, EndPt = plnt.EndPt, Mat = plnt.Mat, StructuralName = plnt.StructuralName, ObjectId = plnt.ObjectId,
-                    ExtendedType = plnt.ExtendedType, XDATAListCol = plnt.XDATAListCol
-                };
+                Plant3DPartData others = plnt.Copy();
+                others.PnPGuid = "";
                 foreach (List<StringCollection> objData1 in objData5)
                 {
                     if (objData1.Count == 0)

@@ -663,6 +663,13 @@ namespace EllaVio.Models
         public ObjectId ObjectId { get; set; } = ObjectId.Null;
         public string ExtendedType { get; set; } = "";
         public List<XDATAList> XDATAListCol = new List<XDATAList>();
+        /// <summary>
+        /// A copy of every value; the lists are the same lists, not copies of them.
+        /// </summary>
+        public Plant3DPartData Copy()
+        {
+            return (Plant3DPartData)MemberwiseClone();
+        }
     }
     [Serializable]
     public class ElementData : CECurve

@@ -914,13 +914,12 @@ namespace IFCoutCommon
             if (cc != null)
             {
                 VectorXYZ MajorAxis = new VectorXYZ(cc.MajorAxis.x, cc.MajorAxis.y, cc.MajorAxis.z);
-                VectorXYZ Perp = new VectorXYZ(cc.MinorAxis.x, cc.MinorAxis.y, cc.MinorAxis.z);
                 IfcCartesianPoint cpt = null;
                 GetPointFromList(ref cpt, new PointXYZ(cc.Center.x, cc.Center.y, cc.Center.z));
 
                 place = new IfcAxis2Placement3D(cpt,
-                   new IfcDirection(_db, MajorAxis.x, MajorAxis.y, MajorAxis.z),
-                   new IfcDirection(_db, Perp.x, Perp.y, Perp.z));
+                   new IfcDirection(_db, cc.Normal.x, cc.Normal.y, cc.Normal.z),
+                   new IfcDirection(_db, MajorAxis.x, MajorAxis.y, MajorAxis.z));
                 c1 = new IfcEllipse(place, cc.MajorRadius, cc.MinorRadius);
 
             }

@@ -19,8 +19,8 @@ using Xunit;
 using IFC = IFCoutCommon;
 
 /// <summary>The export jobs (EllaVioExport, EllaVioExportAll, MDCIFCManualExport) through the plain code their
-/// windows call. StartupSplash is a Window (no Mono): its worker runs here in a line-for-line copy
-/// (StartupSplashWorker).</summary>
+/// windows call. StartupSplash is a Window (no Mono): its worker's methods run here, taken from the window's
+/// file by the test build (StartupSplashWorker).</summary>
 public class ExportTests : IDisposable
 {
     const string Plant3D = @"C:\Program Files\Autodesk\AutoCAD Plant 3D 2024\";
@@ -56,6 +56,7 @@ ENTITY class=AcPpDb3dEquipment PnPClassName=HeatExchanger {
 SOLID box=1000,500,20 at=0,-2000,10 {
   FACE CYLINDER origin=0,-2000,0 radius=50 upper=20 void=1
 }
+ELLIPSE center=5000,-3000,0 major=600,0,0 ratio=0.5
 ";
     readonly string _dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 
@@ -171,6 +172,10 @@ SOLID box=1000,500,20 at=0,-2000,10 {
         Assert.All(elbow, m => Assert.Equal(Math.PI / 2, double.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture), 9));
         Assert.All(elbow, m => Assert.Equal(new[] { "IFCCARTESIANPOINT((0.,0.,2000.))", "IFCDIRECTION((-1.,0.,0.))", "IFCDIRECTION((0.,0.,1.))" },
             Regex.Matches(At(ifc, m.Groups[1].Value), @"#\d+").Cast<Match>().Select(a => At(ifc, a.Value))));
+        // The ellipse lies in the XY plane it is drawn in, its long side along X.
+        string ellipse = Regex.Match(ifc, @"=IFCELLIPSE\((#\d+),600\.,300\.\)").Groups[1].Value;
+        Assert.Equal(new[] { "IFCCARTESIANPOINT((5000.,-3000.,0.))", "IFCDIRECTION((0.,0.,1.))", "IFCDIRECTION((1.,0.,0.))" },
+            Regex.Matches(At(ifc, ellipse), @"#\d+").Cast<Match>().Select(a => At(ifc, a.Value)));
         Assert.NotEqual("", Element(ifc, "IFCHEATEXCHANGER", "HeatExchanger")); // by its object class, equipment
         Assert.NotEqual("", Element(ifc, "IFCBUILDINGELEMENTPROXY", "3DSOLID"));
         Assert.DoesNotMatch(@"=IFCSWEPTDISKSOLID\(#\d+,50\.", ifc); // the plate's hole

@@ -227,7 +227,7 @@ namespace IFCout_AS.Models
             child = new TreeViewModel("Plates", GetChecked("All Properties", "Plates"), "");
             child.Children.Add(new TreeViewModel("BOM: Name", GetChecked("BOM: Name", "Plates"), "Plates"));
             child.Children.Add(new TreeViewModel("BOM: Single part number", GetChecked("BOM: Single part number", "Plates"), "Plates"));
-            child.Children.Add(new TreeViewModel("BOM: Assembly number", GetChecked("BOM: Assembly number", "Beams"), "Beams"));
+            child.Children.Add(new TreeViewModel("BOM: Assembly number", GetChecked("BOM: Assembly number", "Plates"), "Plates"));
             child.Children.Add(new TreeViewModel("Length", GetChecked("Length", "Plates"), "Plates"));
             child.Children.Add(new TreeViewModel("Width", GetChecked("Width", "Plates"), "Plates"));
             child.Children.Add(new TreeViewModel("Thickness", GetChecked("Thickness", "Plates"), "Plates"));

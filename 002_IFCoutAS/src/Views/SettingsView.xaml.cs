@@ -185,6 +185,7 @@ namespace IFCout_AS.Views
                 _CustomizedProps.Name = dlg.Value;
                 EllaVioGV._customProps.Add(_CustomizedProps);
                 ListGroups();
+                _bModified = true;
             }
         }
 
@@ -218,6 +219,7 @@ namespace IFCout_AS.Views
                     _CustomizedProps.Name = dlg.Value;
                     EllaVioGV._customProps[index] = _CustomizedProps;
                     ListGroups();
+                    _bModified = true;
                 }
             }
             catch
@@ -278,7 +280,7 @@ namespace IFCout_AS.Views
 
         /// <summary>
         /// Overwrites _filename with the whole tab list as XML List&lt;CustomizedProps&gt;. If
-        /// writing throws, _bModified stays set.
+        /// writing throws, _bModified is set and the error is shown.
         /// </summary>
         private void SaveFile()
         {
@@ -291,8 +293,10 @@ namespace IFCout_AS.Views
                 reader.Close();
                 _bModified = false;
             }
-            catch
+            catch (Exception ex)
             {
+                _bModified = true;
+                GeneralUtils.DisplayMessage("Error IFCout: " + ex.Message);
             }
         }
 
@@ -313,7 +317,8 @@ namespace IFCout_AS.Views
                 if (File.Exists(_filename))
                 {
                     SaveFile();
-                    GeneralUtils.DisplayMessage("File: " + _filename + " has been saved");
+                    if (!_bModified)
+                        GeneralUtils.DisplayMessage("File: " + _filename + " has been saved");
                     return;
                 }
                 else
@@ -354,7 +359,8 @@ namespace IFCout_AS.Views
                 {
                     _filename = dlg.FileName;
                     SaveFile();
-                    GeneralUtils.DisplayMessage("File: " + dlg.FileName + " has been saved");
+                    if (!_bModified)
+                        GeneralUtils.DisplayMessage("File: " + dlg.FileName + " has been saved");
                     GeneralUtils.WriteToRegistry("Settings", "CustomizedPropFilePath", dlg.FileName);
                 }
             }

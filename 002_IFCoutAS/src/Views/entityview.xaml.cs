@@ -191,6 +191,7 @@ namespace IFCout_AS.Views
         {
            
             _listIds.Clear();
+            _entDataList.Clear();
             if (_EntityProps == null)
             {
                 return;
@@ -236,6 +237,8 @@ namespace IFCout_AS.Views
 
             }
 
+            EntityList.ItemsSource = null;
+            EntityList.ItemsSource = _entDataList;
         }
         private void Refresh_Click(object sender, RoutedEventArgs e)
         {

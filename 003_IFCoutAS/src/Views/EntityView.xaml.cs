@@ -176,6 +176,7 @@ namespace IFCout_AS.Views
             _listIds.Clear();
             if (_EntityProps == null) return;
             _SelectedEntities.Clear();
+            _entDataList.Clear();
             int index = TypeComboBox.SelectedIndex;
             if (index < 0) return;
             string sType = TypeComboBox.Items[index].ToString();
@@ -207,6 +208,8 @@ namespace IFCout_AS.Views
                     NumEntities.Text = _listIds.Count.ToString();
                 }
             }
+            EntityList.ItemsSource = null;
+            EntityList.ItemsSource = _entDataList;
         }
 
         private void Refresh_Click(object sender, RoutedEventArgs e)

@@ -169,6 +169,7 @@ namespace IFCout_AS.Views
                 _CustomizedProps.Name = Dlg.Value;
                 EllaVioGV._customProps.Add(_CustomizedProps);
                 ListGroups();
+                _bModified = true;
             }
 
 
@@ -212,6 +213,7 @@ namespace IFCout_AS.Views
                     _CustomizedProps.Name = Dlg.Value;
                     EllaVioGV._customProps[index] = _CustomizedProps;
                     ListGroups();
+                    _bModified = true;
                 }
 
             }
@@ -272,8 +274,8 @@ namespace IFCout_AS.Views
 
         }
         /// <summary>
-        /// Serialises the whole tab list as XML, overwriting _filename. Errors are swallowed and
-        /// _bModified stays set, so closing tries again.
+        /// Serialises the whole tab list as XML, overwriting _filename. Errors are reported and
+        /// _bModified is set, so closing tries again.
         /// </summary>
         void SaveFile()
         {
@@ -289,7 +291,11 @@ namespace IFCout_AS.Views
                 _bModified = false;
             }
 
-            catch { }
+            catch (Exception ex)
+            {
+                _bModified = true;
+                GeneralUtils.DisplayMessage("Error IFCout: " + ex.Message);
+            }
         }
         /// <summary>
         /// With tabs present, Save As is shown when asked for. Otherwise the known file is
@@ -308,7 +314,8 @@ namespace IFCout_AS.Views
                 if (System.IO.File.Exists(_filename))
                 {
                     SaveFile();
-                    GeneralUtils.DisplayMessage("File: " + _filename + " has been saved");
+                    if (!_bModified)
+                        GeneralUtils.DisplayMessage("File: " + _filename + " has been saved");
                     return;
                 }
                 ShowSaveAs();
@@ -353,7 +360,8 @@ namespace IFCout_AS.Views
                 {
                     _filename = dlg.FileName;
                     SaveFile();
-                    GeneralUtils.DisplayMessage("File: " + dlg.FileName + " has been saved");
+                    if (!_bModified)
+                        GeneralUtils.DisplayMessage("File: " + dlg.FileName + " has been saved");
                     GeneralUtils.WriteToRegistry("Settings", "CustomizedPropFilePath", dlg.FileName);
                 }
 

@@ -126,7 +126,7 @@ ELLIPSE center=5000,-3000,0 major=600,0,0 ratio=0.5
     public void Export_PlantPartsAndAcadEntitiesAreReadWithTheirData()
     {
         Product(Plant3D);
-        Application.DocumentManager.Open(Save("a.dwg", Drawing));
+        Application.DocumentManager.Open(Save("a.dwg", Drawing.Replace("1000=Kind=Fence", "1000=Kind=Fence 1003=Pipes")));
 
         Assert.True(GeneralUtils.SelectAll(false)); // ExportOptionsView.DoPlant, "All"
 
@@ -137,7 +137,7 @@ ELLIPSE center=5000,-3000,0 major=600,0,0 ratio=0.5
         Assert.Matches("^[0-9a-f-]{36}$", pipe.PnPGuid);
         Assert.Equal("T-1", Value(Parts[2], "Tag"));
         Assert.All(Parts.Skip(1), p => Assert.Equal(0, p.InsulationDiameter));
-        Assert.Equal("Fences: Kind=Fence", string.Join(";", Parts[3].XDATAListCol.Select(x => x.AppName + ": " + string.Join(",", x.PropValues))));
+        Assert.Equal("Fences: Kind=Fence,Pipes", string.Join(";", Parts[3].XDATAListCol.Select(x => x.AppName + ": " + string.Join(",", x.PropValues))));
     }
 
     [Theory]

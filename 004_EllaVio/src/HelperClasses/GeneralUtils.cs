@@ -1109,7 +1109,6 @@ namespace EllaVio.HelperClasses
 
                         brep._curves.Add(_CELine);
                     }
-                    brep._curves.Add(_CELine);
                 }
             }
             catch

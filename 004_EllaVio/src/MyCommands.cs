@@ -296,6 +296,13 @@ namespace EllaVio
                                 if(EllaVioGV._CustomizedPropsFile._CustomizedProps.Count > 0)
                                 {
                                 EllaVioGV.PropertyList.Clear();
+                                foreach (CustomizedProps x in EllaVioGV._CustomizedPropsFile._CustomizedProps)
+                                {
+                                    foreach (PropData y in x._PropData)
+                                    {
+                                        EllaVioGV.PropertyList.Add(y);
+                                    }
+                                }
                                 }
                             }
                         }

@@ -149,8 +149,9 @@ public class SettingsTests : IDisposable
         Assert.False(EllaVioGV.m_bShowColor || EllaVioGV._bExportWithValueOnly || EllaVioGV._bIncludeAcadEntities);
         Assert.Equal("PIPING", string.Join(",", EllaVioGV.PropertyList.Select(p => p.Property)));
 
-        Write("Settings", "ExportToRevit=NO");
+        Write("Settings", "ExportToRevit=NO ExportLayer=NO");
         SetExportProp();
         Assert.Equal(1, EllaVioGV.ImportingProgram);
+        Assert.False(EllaVioGV.ExportLayer);
     }
 }

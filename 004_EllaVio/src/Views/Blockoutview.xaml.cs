@@ -132,6 +132,11 @@ namespace EllaVio.Views
                 this.MaxNumFaces.Text = "10000";
             }
             SetOptions();
+            if (EllaVioGV.GetAcadVersionType() == AutocadType.None)
+            {
+                SetPlantOptions();
+                GetInsulationSettings();
+            }
             sval = "";
 
             // This runs after SetOptions, which reads the same key, so this result is the one that
@@ -646,8 +651,11 @@ namespace EllaVio.Views
             try
             {
                 SaveGroups(false);
-                // Cleared even when the Save As dialog was cancelled.
-                _bmodified = false;
+                // SaveGroups clears the flag after a write; an empty tab list leaves nothing to save.
+                if (_CustomizedPropsFile._CustomizedProps.Count == 0)
+                {
+                    _bmodified = false;
+                }
             }
             catch { }
         }
@@ -691,8 +699,9 @@ namespace EllaVio.Views
         }
 
         /// <summary>
-        /// Closing also runs after OK and Cancel. The prompt saves only the custom tab file,
-        /// through SaveGroups, and with zero tabs that deletes the file at _filename.
+        /// Closing also runs after OK and Cancel. In Standard mode the prompt saves the standard
+        /// property file through SaveProps; otherwise it saves the custom tab file through
+        /// SaveGroups, and with zero tabs that deletes the file at _filename.
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
@@ -700,7 +709,18 @@ namespace EllaVio.Views
             {
                 if (GeneralUtils.MessageAsk("You have made changes to the current settings, do you want to save these changes?"))
                 {
-                    SaveGroups(false);
+                    try
+                    {
+                        if (this.UseStandard.IsChecked == true)
+                        {
+                            SaveProps(false);
+                        }
+                        else
+                        {
+                            SaveGroups(false);
+                        }
+                    }
+                    catch { }
 
                 }
             }
@@ -1182,7 +1202,7 @@ namespace EllaVio.Views
             {
                 if ((bool)this.IncludeInsulation.IsChecked)
                 {
-                    EllaVioGV.AddInsulation = false;
+                    EllaVioGV.AddInsulation = true;
                     GeneralUtils.WriteToRegistry("Settings", "AddInsulation", "YES");
 
                 }
@@ -1515,26 +1535,27 @@ namespace EllaVio.Views
                 d.bShowApplyToAll = false;
                 d.DlgTitle = "Add New Tab";
                 d.DlgLabel = "Tab Name";
-                // Replaced before the dialog shows, so _CustomizedProps points at this new tab
-                // even if the dialog is cancelled and the tab is never added.
-                _CustomizedProps = new CustomizedProps();
+                // Built before the dialog shows; _CustomizedProps points at this new tab only
+                // once the dialog is confirmed and the tab is added.
+                CustomizedProps newTab = new CustomizedProps();
                 if ((bool)CompSpecificCheck.IsChecked)
                 {
                     if (EllaVioGV._PropListData.Count <= index) return;
                     CustomizedProps  _propClass = EllaVioGV._PropListData[index];
                     d.Value = _propClass.Name;
-                    _CustomizedProps.OrignalName = _propClass.Name;
+                    newTab.OrignalName = _propClass.Name;
                 }
                 else
                 {
                     // The default name counts existing tabs; with 2 tabs the proposal is "Tab-3".
                     d.Value = "Tab-" + (this._CustomizedPropsFile._CustomizedProps.Count + 1).ToString();
-                    _CustomizedProps.OrignalName = "ALL";
+                    newTab.OrignalName = "ALL";
                 }
                 d.ShowDialog();
                 if (d.OK)
                 {
                     
+                    _CustomizedProps = newTab;
                     _CustomizedProps.Name = d.Value;
                     _CustomizedPropsFile._CustomizedProps.Add(_CustomizedProps);
                     ListGroups();
@@ -1747,8 +1768,10 @@ namespace EllaVio.Views
                 producerializer.Serialize(samwriter, _CustomizedPropsFile);
                 samwriter.Close();
             }
-            catch
+            catch (Exception ex)
             {
+                GeneralUtils.DisplayMessage("Error IFCout : " + ex.Message);
+                throw;
             }
         }
 

@@ -440,9 +440,14 @@ namespace EllaVio.Views
                 if ( idx < 0 )
                     return;
 
-                var LineNumber= LineNumberComboBox.Items[idx].ToString();
+                var CatIdx = TypeComboBox.SelectedIndex;
 
-                ListFilteredEntities(LineNumber);
+                if ( CatIdx < 0 )
+                    return;
+
+                var CatName = TypeComboBox.Items[CatIdx].ToString();
+
+                ListFilteredEntities(CatName);
             }
             catch
             {

@@ -391,7 +391,7 @@ namespace EllaVio.Views
                     // Folder paths end in a backslash, while drawing paths are full file names.
                     subItem.FullPath =  childDirectory.FullName+ "\\";
                     subItem.Name = childDirectory.Name;
-                    item.Nodes.Add(CreateDirectoryNode(childDirectory, ref subItem));
+                    item.Nodes.Add(CreateDirectoryNode(childDirectory, ref subItem) ?? subItem);
                 }
                 foreach (FileInfo fi in directoryInfo.GetFiles())
                 {
@@ -710,9 +710,9 @@ namespace EllaVio.Views
             {
             }
 
-            // The combined pass runs whenever FilePath is not blank, in both combined and
-            // individual mode. It works on the combinedbreps gathered by the exports above.
-            if (FilePath.Trim().Length > 0)
+            // The combined pass runs in combined mode when FilePath is not blank. It works on the
+            // combinedbreps gathered by the exports above.
+            if (bCombine && FilePath.Trim().Length > 0)
             {
                 StartupSplash ssform = new StartupSplash(_ReleaseVersion,EllaVioGV.combinedbreps, FilePath,isquazi);
                 ssform.ShowDialog();

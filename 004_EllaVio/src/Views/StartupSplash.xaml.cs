@@ -157,10 +157,9 @@ namespace EllaVio.Views
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
-            // The flag is set before the confirmation, so the worker stops at its next check
-            // whatever the answer. _bDone is set by the worker once it has stopped, and then a
+            // The flag is set only when the confirmation is answered Yes, and the worker then stops
+            // at its next check. _bDone is set by the worker once it has stopped, and then a
             // click closes without asking.
-            CancellationPending = true;
             if (_bDone)
             {
                 Close();
@@ -169,8 +168,10 @@ namespace EllaVio.Views
             MessageBoxResult result = MessageBox.Show("Are you sure you want to end export now?", "Close Confirmation", MessageBoxButton.YesNo);
 
             if (result == MessageBoxResult.Yes)
-
-              Close();
+            {
+                CancellationPending = true;
+                Close();
+            }
         }
         private void ProgressAllObjectIds()
         {
@@ -222,6 +223,7 @@ namespace EllaVio.Views
                                 if (CancellationPending)
                                 {
                                     _bDone = true;
+                                    mgExplode.UnlockDocument();
                                     _AllBreps.Clear();
                                     HelperClasses.EllaVioGV._databaseIds.Clear();
                                     return;
@@ -525,7 +527,6 @@ namespace EllaVio.Views
 
         private void AddToShapesACAD(EllaVioDBX.ExplodedSolids.MgExplodedSolids mgExplode, Plant3DPartData plnt, Autodesk.AutoCAD.DatabaseServices.ObjectId id)
         {
-            using (mgExplode)
             {
                 System.Collections.Specialized.StringCollection entNames = new System.Collections.Specialized.StringCollection();
                 System.Collections.Specialized.StringCollection entNamesSub = new System.Collections.Specialized.StringCollection();

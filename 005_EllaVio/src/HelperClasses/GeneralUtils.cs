@@ -641,7 +641,7 @@ namespace EllaVio.HelperClasses
 
                         // Values of type 1005 and 1040 are stored only here. They then leave
                         // through the continue below, so they never reach the returned list.
-                        if (rb.TypeCode.Equals(1003) || rb.TypeCode.Equals(1005) || rb.TypeCode.Equals(1010) || rb.TypeCode.Equals(1040))
+                        if (rb.TypeCode.Equals(1005) || rb.TypeCode.Equals(1040))
                         {
                             if (rb.Value is string)
                             {

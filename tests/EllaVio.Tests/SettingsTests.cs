@@ -135,6 +135,14 @@ public class SettingsTests : IDisposable
         Assert.Equal(0, visible());
         GeneralUtils.ShowAll(true);
         Assert.Equal(4, visible());
+
+        // A structure anchorage is listed as a footing of its size.
+        Open(true, "ENTITY class=AcPpDb3dStructureAnchorage PnPClassName=Footing Size=F1 {", "SOLID box=500,500,300", "}");
+        ids.Clear();
+        all.Clear();
+        GeneralUtils.SetAllEntities(ref ids, ref r, ref g, ref b);
+        Assert.True(new Plant3DUtils().SetAllEntities(ids, ref all));
+        Assert.Equal("Footing F1", all.Single().Name);
     }
 
     [Fact]

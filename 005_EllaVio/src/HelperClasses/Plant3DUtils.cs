@@ -380,7 +380,7 @@ namespace EllaVio.HelperClasses
 									// entity is described entirely by its DXF name.
 									if (gent is Pipe || gent is InlineAsset || gent is Equipment || gent is Support
 										|| gobjId.ObjectClass.Name == "AcPpDb3dStructureMember"
-										|| gobjId.ObjectClass.Name == "AcPpDb3dStructureAnchor"
+										|| gobjId.ObjectClass.Name == "AcPpDb3dStructureAnchorage"
 										|| gobjId.ObjectClass.Name == "AcPpDb3dStructureStair"
 										|| gobjId.ObjectClass.Name == "AcPpDb3dStructureRailing"
 										|| gobjId.ObjectClass.Name == "AcPpDb3dStructurePlate"
@@ -422,7 +422,7 @@ namespace EllaVio.HelperClasses
                                             {
                                                 item.Name = plist[4];
                                             }
-                                            else if (gobjId.ObjectClass.Name == "AcPpDb3dStructureAnchor")
+                                            else if (gobjId.ObjectClass.Name == "AcPpDb3dStructureAnchorage")
 											{
 												item.Name = "Footing " +  plist[4];
 											}

@@ -130,10 +130,9 @@ namespace EllaVio
       private bool SetExportProp()
       {
          string strVal = "";
-         // Only ever sets true. A missing or non-YES value keeps the current value.
-         if (GeneralUtils.ReadFromRegistry("Settings", "ExportLayer", ref strVal) == true
-           && strVal.Equals("YES"))
-           EllaVioGV.ExportLayer = true;
+         // A missing key keeps the current value.
+         if (GeneralUtils.ReadFromRegistry("Settings", "ExportLayer", ref strVal) == true)
+           EllaVioGV.ExportLayer = strVal.Equals("YES");
 
          // Reset first, so a missing or non-YES value means false rather than a value left over
          // from an earlier command.

@@ -483,7 +483,8 @@ namespace EllaVio.Views
                     // exported, so folder paths are never used as drawing paths.
                     subItem.FullPath = directory.FullName + @"\";
                     subItem.Name = directory.Name;
-                    item.Nodes.Add(CreateDirectoryNode(directory,ref subItem));
+                    CreateDirectoryNode(directory,ref subItem);
+                    item.Nodes.Add(subItem);
                     
                 }
 

@@ -36,7 +36,7 @@ namespace EllaVio.Views
         private bool _bIntialized;
         /// <summary>
         /// Set by tab and property edits and cleared by saves. While true, Window_Closing offers
-        /// SaveGroups(false).
+        /// SaveProps(false) in Standard mode and SaveGroups(false) otherwise.
         /// </summary>
         private bool _bmodified;
 
@@ -783,7 +783,11 @@ namespace EllaVio.Views
             try
             {
                 SaveGroups(false);
-                _bmodified = false;
+                // SaveGroups clears the flag after a write; an empty tab list leaves nothing to save.
+                if (_CustomizedPropsFile._CustomizedProps.Count == 0)
+                {
+                    _bmodified = false;
+                }
             }
             catch
             {
@@ -840,14 +844,29 @@ namespace EllaVio.Views
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
          
-            // The save offered here is SaveGroups(false), which writes the tab file, or deletes it
-            // when no tabs remain. Closing goes ahead either way, including the close that follows
-            // OK.
+            // In Standard mode the save offered here is SaveProps(false), which writes the standard
+            // property file; otherwise it is SaveGroups(false), which writes the tab file, or deletes
+            // it when no tabs remain. Closing goes ahead either way, including the close that
+            // follows OK.
             if (_bmodified)
             {
                 if (GeneralUtils.MessageAsk("You have made changes to the current settings, do you want to save these changes?"))
                 {
-                    SaveGroups(false);
+                    try
+                    {
+                        if (UseStandard.IsChecked == true)
+                        {
+                            SaveProps(false);
+                        }
+                        else
+                        {
+                            SaveGroups(false);
+                        }
+                    }
+                    catch
+                    {
+
+                    }
                 }
             }
           
@@ -1775,17 +1794,16 @@ namespace EllaVio.Views
                 eOne.bShowApplyToAll = false;
                 eOne.DlgTitle = "Add New Tab";
                 eOne.DlgLabel = "Tab Name";
-                // _CustomizedProps is replaced before the dialog opens. If the user cancels, it
-                // keeps this new object, which is in no list, while GroupListView still shows the
-                // previous selection.
-                _CustomizedProps = new CustomizedProps();
+                // The new tab becomes _CustomizedProps only once the dialog is confirmed and the
+                // tab is added.
+                CustomizedProps newTab = new CustomizedProps();
 
                 if (CompSpecificCheck.IsChecked == false)
                 {
                     // The default name counts existing tabs: with two tabs the suggestion is
                     // "Tab-3".
                     eOne.Value = "Tab-" + (_CustomizedPropsFile._CustomizedProps.Count + 1).ToString();
-                    _CustomizedProps.OrignalName = "ALL";
+                    newTab.OrignalName = "ALL";
                 }
                 else
                 {
@@ -1795,12 +1813,13 @@ namespace EllaVio.Views
                     }
                     CustomizedProps comp = EllaVioGV._PropListData[index];
                     eOne.Value = comp.Name;
-                    _CustomizedProps.OrignalName = comp.Name;
+                    newTab.OrignalName = comp.Name;
                 }
 
                 eOne.ShowDialog();
                 if (eOne.OK)
                 {
+                    _CustomizedProps = newTab;
                     _CustomizedProps.Name = eOne.Value;
                     _CustomizedPropsFile._CustomizedProps.Add(_CustomizedProps);
                     ListGroups();
@@ -2033,15 +2052,17 @@ namespace EllaVio.Views
         {
             try
             {
-                // Writes the whole tab list to _filename; exceptions are swallowed.
+                // Writes the whole tab list to _filename; an error is shown and passed on, so the
+                // caller neither reports the file saved nor clears the modified flag.
                 XmlSerializer serializer = new XmlSerializer(_CustomizedPropsFile.GetType());
                 StreamWriter writer = new StreamWriter(_filename);
                 serializer.Serialize(writer, _CustomizedPropsFile);
                 writer.Close();
             }
-            catch
+            catch (Exception ex)
             {
-
+                GeneralUtils.DisplayMessage("Error IFCout : " + ex.Message);
+                throw;
             }
         }
 

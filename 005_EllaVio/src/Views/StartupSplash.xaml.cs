@@ -1880,9 +1880,9 @@ namespace EllaVio.Views
         {
             try
             {
-                CancellationPending = true;
                 // _bDone is set only by a worker loop that stopped on cancel. In that case the
-                // window closes without asking again.
+                // window closes without asking again. Otherwise the worker is stopped only when the
+                // confirmation is answered Yes.
                 if (_bDone)
                 {
                     Close();
@@ -1892,6 +1892,7 @@ namespace EllaVio.Views
                     MessageBoxResult res = System.Windows.MessageBox.Show("Are you sure you want to end export now?", "Close Confirmation", MessageBoxButton.YesNo);
                     if (res == MessageBoxResult.Yes)
                     {
+                        CancellationPending = true;
                         Close();
                     }
                 }

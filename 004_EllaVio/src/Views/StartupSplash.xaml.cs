@@ -257,7 +257,7 @@ namespace EllaVio.Views
                                         plnt.ExtendedType = "HATCH";
                                     }
                                     AddToShapesACAD(mgExplode, plnt, id);
-                                     _name =_name=id.ObjectClass.DxfName+" # Faces= "+icount.ToString();
+                                     _name=id.ObjectClass.DxfName+" # Faces= "+icount.ToString();
                                      // The value reported is the count before this part. Skipped
                                      // parts never advance it, so the bar can stop short of its
                                      // maximum.

@@ -2228,7 +2228,7 @@ namespace EllaVio.Views
                                 }
                                 // The label shows the DXF name of the part just finished and how
                                 // many primitive records it produced.
-                                _name = _name = id.ObjectClass.DxfName + " # Faces= " + icount.ToString();
+                                _name = id.ObjectClass.DxfName + " # Faces= " + icount.ToString();
                                 // Progress is reported before the counter is raised. The first
                                 // part reports 0, and the shown count trails the parts done by
                                 // one.

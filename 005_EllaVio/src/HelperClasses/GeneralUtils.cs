@@ -1381,7 +1381,7 @@ namespace EllaVio.HelperClasses
             {
                 if (EllaVioGV.bCadTypeSet) return;
                
-                var stype = (string)(object)Application.GetSystemVariable("ACADPREFIX");
+                var stype = (string)Application.GetSystemVariable("ACADPREFIX");
                 if(stype.ToUpper().Contains("MEP ")) EllaVioGV.SetAcadVersionType(AcadVersionType.MEP);
                 else if (stype.ToUpper().Contains("PLANT 3D")) EllaVioGV.SetAcadVersionType(AcadVersionType.PLANT);
                 else if (stype.ToUpper().Contains("ACA ")) EllaVioGV.SetAcadVersionType(AcadVersionType.ARC);

@@ -2118,11 +2118,11 @@ namespace IFCout_AS.HelperClasses
 
         /// <summary>
         /// Gathers every non-erased entity. Ids and colours are added for each one, but
-        /// _EntityProps, _marks and _lineNumbers take only those whose properties could be read.
+        /// _EntityProps, _marks and _classNames take only those whose properties could be read.
         /// The colour lists therefore follow allids, not _EntityProps.
         /// </summary>
         public static void SetAllEntitiesFull(ref Autodesk.AutoCAD.DatabaseServices.ObjectIdCollection allids, ref List<Plant3DPartData> _EntityProps,
-           ref List<int> reds, ref List<int> blues, ref List<int> greens, ref HashSet<string> _marks, ref HashSet<string> _lineNumbers)
+           ref List<int> reds, ref List<int> blues, ref List<int> greens, ref HashSet<string> _marks, ref HashSet<string> _classNames)
         {
             _EntityProps.Clear();
             Autodesk.AutoCAD.ApplicationServices.Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -2156,7 +2156,7 @@ namespace IFCout_AS.HelperClasses
                                     // Both sets drop repeats, so each mark and each class name
                                     // appears once.
                                     _marks.Add(tempentity.Mark);
-                                    _lineNumbers.Add(tempentity.PnPClassName);
+                                    _classNames.Add(tempentity.PnPClassName);
                                     _EntityProps.Add(tempentity);
                                 }
                             }

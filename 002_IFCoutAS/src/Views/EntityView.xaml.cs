@@ -18,7 +18,7 @@ namespace IFCout_AS.Views
  
         HashSet<string> _types = new HashSet<string>();
         HashSet<string> _marks = new HashSet<string>();
-        HashSet<string> _lineNumbers = new HashSet<string>();
+        HashSet<string> _classNames = new HashSet<string>();
 
         /// <summary>
         /// Every part read from the model; both the type filter and the mark filter always start
@@ -438,14 +438,14 @@ namespace IFCout_AS.Views
             allids.Clear();
             _marks.Clear();
             _EntityProps.Clear();
-            _lineNumbers.Clear();
+            _classNames.Clear();
             List<int> processed = new List<int>();
             List<int> problemLayers = new List<int>();
             List<int> sproblemLayers = new List<int>();
                
             // Refills the cleared collections through ref; processed and the problem layer lists
             // are not used after this call.
-            IFCout_AS.HelperClasses.GeneralUtils.SetAllEntitiesFull(ref allids, ref _EntityProps, ref processed, ref problemLayers, ref sproblemLayers, ref _marks,ref _lineNumbers);
+            IFCout_AS.HelperClasses.GeneralUtils.SetAllEntitiesFull(ref allids, ref _EntityProps, ref processed, ref problemLayers, ref sproblemLayers, ref _marks,ref _classNames);
 
             TypeComboBox.ItemsSource = null;
             ElementListView.ItemsSource = null;
@@ -455,9 +455,9 @@ namespace IFCout_AS.Views
             {
 
                 _types.Add("ALL");
-                // Added to both sets; copying _lineNumbers into _types below skips it as a
+                // Added to both sets; copying _classNames into _types below skips it as a
                 // duplicate.
-                _lineNumbers.Add("ALL");
+                _classNames.Add("ALL");
                 List<string> lnos = new List<string>();
                 // Marks are copied out, sorted, and re-added behind "ALL".
                 foreach (string mk in _marks)
@@ -473,10 +473,10 @@ namespace IFCout_AS.Views
                 }
 
                 TypeComboBox.ItemsSource= null;
-                foreach (string s in _lineNumbers)
+                foreach (string s in _classNames)
                 {
 
-                    // Empty line numbers are left out of the type list.
+                    // Empty class names are left out of the type list.
                     if (s.Length > 0)
                         _types.Add(s);
                 }

@@ -20,7 +20,7 @@ namespace IFCout_AS.Views
         ObjectIdCollection allids = new ObjectIdCollection();
         HashSet<string> _types = new HashSet<string>();
         HashSet<string> _marks = new HashSet<string>();
-        HashSet<string> _lineNumbers = new HashSet<string>();
+        HashSet<string> _classNames = new HashSet<string>();
         /// <summary>
         /// Filled by GeneralUtils.SetAllEntitiesFull on each refresh. This is separate from
         /// EllaVioGV._EntityProps.
@@ -406,14 +406,14 @@ namespace IFCout_AS.Views
             allids.Clear();
             _marks.Clear();
             _EntityProps.Clear();
-            _lineNumbers.Clear();
+            _classNames.Clear();
 
             List<int> numRelationships = new List<int>();
             List<int> numSupports = new List<int>();
             List<int> numEntities = new List<int>();
 
             GeneralUtils.SetAllEntitiesFull(ref allids, ref _EntityProps, ref numRelationships, ref numSupports, ref numEntities,
-                ref _marks, ref _lineNumbers);
+                ref _marks, ref _classNames);
 
             TypeComboBox.ItemsSource = null;
             ElementListView.ItemsSource = null;
@@ -422,9 +422,9 @@ namespace IFCout_AS.Views
             if (_EntityProps.Count > 0)
             {
                 _types.Add("ALL");
-                // "ALL" goes into _lineNumbers as well; the loop below copies it into _types,
+                // "ALL" goes into _classNames as well; the loop below copies it into _types,
                 // where the set keeps it only once.
-                _lineNumbers.Add("ALL");
+                _classNames.Add("ALL");
 
                 List<string> ll = new List<string>();
                 foreach (string s in _marks)
@@ -442,7 +442,7 @@ namespace IFCout_AS.Views
                 }
 
                 TypeComboBox.ItemsSource = null;
-                foreach (string s in _lineNumbers)
+                foreach (string s in _classNames)
                                 {
                     // Empty entries are skipped so the type combo has no blank item.
                     if (s.Length > 0)

@@ -1,5 +1,5 @@
-// Stand-in for GeometryGym.Ifc, the IFC library that 001_IFCoutCommon writes through (no registry here serves it).
-// It holds only the types and members 001 calls. DatabaseIfc keeps the entities that 001 creates, and WriteFile
+// Stand-in for GeometryGym.Ifc, the IFC library that IFCoutCommon writes through (no registry here serves it).
+// It holds only the types and members IFCoutCommon calls. DatabaseIfc keeps the entities that IFCoutCommon creates, and WriteFile
 // writes them to a STEP (ISO 10303-21) .ifc text file in the chosen release.
 using System;
 using System.Collections;
@@ -127,7 +127,7 @@ namespace GeometryGym.Ifc
     }
 
     /// <summary>
-    /// An entity 001 never names (units, owner history, context, relations): a STEP name and its attribute values.
+    /// An entity IFCoutCommon never names (units, owner history, context, relations): a STEP name and its attribute values.
     /// </summary>
     internal sealed class StepEntity : IfcEntity
     {
@@ -248,12 +248,12 @@ namespace GeometryGym.Ifc
 
 namespace GeometryGym.STEP
 {
-    // 001 imports this namespace without using a type from it.
+    // IFCoutCommon imports this namespace without using a type from it.
     internal static class Namespace { }
 }
 
 namespace GeometryGym.Exchange
 {
-    // 001 imports this namespace without using a type from it.
+    // IFCoutCommon imports this namespace without using a type from it.
     internal static class Namespace { }
 }

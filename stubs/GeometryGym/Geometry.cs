@@ -1,5 +1,5 @@
 // Stand-in for GeometryGym.Ifc (see DatabaseIfc.cs): the geometry, topology, style and representation entities
-// 001_IFCoutCommon builds. Each writes its attributes in the IFC schema's order.
+// IFCoutCommon builds. Each writes its attributes in the IFC schema's order.
 using System;
 using System.Collections.Generic;
 using System.Linq;

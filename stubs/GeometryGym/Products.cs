@@ -1,6 +1,6 @@
 // Stand-in for GeometryGym.Ifc (see DatabaseIfc.cs): the project, building, elements and property sets that
-// 001_IFCoutCommon creates, with the relations they imply (project aggregates the building, the building contains
-// the elements, property sets define the elements), and the enums 001 names.
+// IFCoutCommon creates, with the relations they imply (project aggregates the building, the building contains
+// the elements, property sets define the elements), and the enums IFCoutCommon names.
 using System;
 using System.Collections.Generic;
 
@@ -89,7 +89,7 @@ namespace GeometryGym.Ifc
         internal object[] RootArgs => new object[] { Step.GlobalId(Guid), Db?.OwnerHistory, Name, null };
 
         /// <summary>
-        /// The attributes of a relation 001 never names: a new GlobalId, the owner history, no name or description.
+        /// The attributes of a relation IFCoutCommon never names: a new GlobalId, the owner history, no name or description.
         /// </summary>
         internal static object[] Rooted(DatabaseIfc db, params object[] rest) =>
             Join(new object[] { Step.GlobalId(Guid.NewGuid()), db?.OwnerHistory, null, null }, rest);
@@ -231,7 +231,7 @@ namespace GeometryGym.Ifc
     }
 
     /// <summary>
-    /// 001 passes no distribution system (always null), so none is written.
+    /// IFCoutCommon passes no distribution system (always null), so none is written.
     /// </summary>
     public abstract class IfcDistributionElement<T> : IfcElement<T> where T : struct, Enum
     {

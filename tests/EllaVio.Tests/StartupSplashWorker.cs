@@ -1,4 +1,4 @@
-// StartupSplash's worker (005_EllaVio/src/Views/StartupSplash.xaml.cs) outside its window, which Mono can't load:
+// StartupSplash's worker (EllaVio/src/Views/StartupSplash.xaml.cs) outside its window, which Mono can't load:
 // the test build takes worker_DoWork and the methods it runs from the window's file into this class (the
 // TakeStartupSplashWorker step in EllaVio.Tests.csproj); this part holds the fields, constructors and Run.
 #pragma warning disable CS0649, CS0414 // fields the window sets in code not copied here

@@ -275,7 +275,6 @@ namespace EllaVio.HelperClasses
 		public List<ObjectId> GetAllSteelMembers(ref List<Autodesk.AutoCAD.Geometry.Point3d> startPts, ref List<Autodesk.AutoCAD.Geometry.Point3d> endPts)
 		{
 			List<ObjectId> allids = new List<ObjectId>();
-			_ = Application.DocumentManager.MdiActiveDocument;
 			Document doc = Application.DocumentManager.MdiActiveDocument;
 			using (Transaction tr = doc.Database.TransactionManager.StartTransaction())
 			{
@@ -319,7 +318,6 @@ namespace EllaVio.HelperClasses
 			List<Point3d> spts = new List<Point3d>();
 			List<Point3d> epts = new List<Point3d>();
 			List<ObjectId> ids = GetAllSteelMembers(ref spts, ref epts);
-			_ = Application.DocumentManager.MdiActiveDocument;
 			Document activeDoc = Application.DocumentManager.MdiActiveDocument;
 			Database db = activeDoc.Database;
 			using (Transaction tr = db.TransactionManager.StartTransaction())
@@ -358,7 +356,6 @@ namespace EllaVio.HelperClasses
 			{
 				GeneralUtils.acedSetStatusBarProgressMeter(EllaVioGV.Translate("Getting ") + allids.Count.ToString() + EllaVioGV.Translate(" Entities"), 0, allids.Count);
 				int count = 0;
-                _ = Application.DocumentManager.MdiActiveDocument;
                 using (Transaction tr = Application.DocumentManager.MdiActiveDocument.Database.TransactionManager.StartTransaction())
 				{
 					foreach (ObjectId gobjId in allids)

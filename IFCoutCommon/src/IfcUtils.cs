@@ -420,9 +420,8 @@ namespace IFCoutCommon
             }
 
 
-            // An inline asset starts as a pipe fitting. The valve and connector branches return
-            // their own element instead, so for them this first fitting is created but never
-            // named.
+            // An inline asset starts as a pipe fitting; a connector is that fitting with its own
+            // type. The valve branch is not reached: the class-name check above takes every valve.
             if (StructuralName.Equals("AcPpDb3dPipeInlineAsset", StringComparison.CurrentCultureIgnoreCase))
             {
                 IfcPipeFitting pipeFitting = new IfcPipeFitting(_building, null, _rep, null);
@@ -460,7 +459,7 @@ namespace IFCoutCommon
                 }
                 else if (plnt.PnPClassName.Equals("ACPPCONNECTOR", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    IfcPipeFitting conctr = new IfcPipeFitting(_building, null, _rep, null);
+                    IfcPipeFitting conctr = pipeFitting;
                     conctr.PredefinedType = IfcPipeFittingTypeEnum.CONNECTOR;
                     conctr.Name = plnt.PnPClassName;
                     SetProperties(conctr, "Connector");

@@ -84,8 +84,11 @@ public class ExportTests
         lines._curves.Add(pl);
         var text = Part("TEXT");
         text.Texts.Add(new CEText { Text = "Hello", Point = P(1, 2, 3), Normal = new VectorXYZ(0, 0, 1), height = 2.5 });
+        var connector = Part("AcPpConnector");
+        connector.AddToCylinders(new IFCCylinder { Radius = 30, startPt = P(1000, 0, 0), endPt = P(1050, 0, 0) });
+        connector._plnt.StructuralName = "AcPpDb3dPipeInlineAsset";
 
-        string ifc = Export(0, IFCVersion.IFC4, new[] { Box("3DSOLID", 5, "Name", "Box"), pipe, elbow, lines, text });
+        string ifc = Export(0, IFCVersion.IFC4, new[] { Box("3DSOLID", 5, "Name", "Box"), pipe, elbow, lines, text, connector });
 
         Assert.Contains("FILE_SCHEMA(('IFC4'));", ifc);
         Assert.Matches(@"=IFCBUILDINGELEMENTPROXY\([^;]*'3DSOLID'", ifc);
@@ -98,6 +101,9 @@ public class ExportTests
         // each segment of the polyline is written
         Assert.Matches(@"=IFCGEOMETRICSET\(\(#\d+,#\d+\)\)", ifc);
         Assert.Contains("'Hello'", ifc);
+        // the elbow and the inline connector, one fitting each
+        Assert.Equal(2, Count(ifc, "IFCPIPEFITTING"));
+        Assert.Matches(@"=IFCPIPEFITTING\([^;]*'AcPpConnector'[^;]*\.CONNECTOR\.\)", ifc);
     }
 
     [Fact]

@@ -224,6 +224,20 @@ ELLIPSE center=5000,-3000,0 major=600,0,0 ratio=0.5
     }
 
     [Fact]
+    public void All_TheHostsPartsKeepTheHostDrawingBesideAnExternalReference()
+    {
+        Product(Plant3D);
+        Save("x.dwg", "ENTITY class=AcPpDb3dEquipment PnPClassName=Pump {\n  SOLID box=1,1,1\n}\n");
+        var host = Application.DocumentManager.Open(Save("a.dwg", "BLOCK X xref=x.dwg {\n}\nLINE from=0,0,0 to=1,0,0\nINSERT block=X at=0,0,0\n" + Drawing));
+
+        GeneralUtils.SelectAll(false);
+
+        Assert.Equal(new[] { "LINE", "Pump", "Pipe", "Valve", "Tank", "LINE", "TEXT" }.OrderBy(c => c), Parts.Select(p => p.PnPClassName).OrderBy(c => c));
+        Assert.All(EllaVioGV._databaseIds, d => Assert.All(d._Plants, p => Assert.Same(d.db, p.ObjectId.Database)));
+        Assert.Equal("", EllaVioGV._databaseIds.Single(d => d.db == host.Database).FileName);
+    }
+
+    [Fact]
     public void AllTakesHiddenEntitiesVisibleDoesNot()
     {
         Product(Plant3D);

@@ -505,8 +505,8 @@ namespace EllaVio.HelperClasses
         /// Needs a Plant data-links manager and returns false without one. The global _databaseIds
         /// is cleared only after that check passes. Points are skipped, invisible entities only with
         /// bVisible. The
-        /// single DatabaseIds is added only when it holds parts, and SetSelectionData may already
-        /// have switched it to a referenced database.
+        /// drawing's DatabaseIds is added only when it holds parts; SetSelectionData adds one of
+        /// its own for each external reference that holds parts.
         /// </summary>
         internal static bool SelectAll(bool bVisible)
         {
@@ -883,8 +883,8 @@ namespace EllaVio.HelperClasses
 
         /// <summary>
         /// Adds one or more parts to dbs for a single selected id. An external-reference block
-        /// expands into its referenced model space, and nested references inside it are flattened
-        /// through AddFromXref. Any other block reference, and every non-block entity, becomes one
+        /// expands into its referenced model space, whose parts go into a DatabaseIds of their own in
+        /// EllaVioGV._databaseIds, and nested references inside it are flattened through AddFromXref. Any other block reference, and every non-block entity, becomes one
         /// part with IsBlock false. Returns true when dbs holds any parts, including parts added by
         /// earlier calls.
         /// </summary>
@@ -920,11 +920,11 @@ namespace EllaVio.HelperClasses
                                 {
                                     xrefIsPresent = xrefN.Database.Filename;
                                     var db = xrefN.Database;
-                                    // Switches dbs to the referenced database and its file name.
-                                    // Parts gathered earlier for the host drawing stay in the same
-                                    // dbs, which now points at the reference.
-                                    dbs.db = db;
-                                    dbs.FileName = xrefIsPresent;
+                                    // The reference's parts go into a DatabaseIds of its own, with
+                                    // its database and file name; dbs stays with the host drawing.
+                                    var xdbs = new DatabaseIds();
+                                    xdbs.db = db;
+                                    xdbs.FileName = xrefIsPresent;
                                     // Now loop through entities in model space
 
                                     using (var tr = db.TransactionManager.StartTransaction())
@@ -950,7 +950,7 @@ namespace EllaVio.HelperClasses
                                                         var blkref = enty1 as BlockReference;
                                                         var acBlkTblRec1 = tr.GetObject(blkref.BlockTableRecord,
                                                             OpenMode.ForRead) as BlockTableRecord;
-                                                        AddFromXref(tr,dbm,blkref,ref dbs,acBlkTblRec1);
+                                                        AddFromXref(tr,dbm,blkref,ref xdbs,acBlkTblRec1);
                                                     }
                                                     else
                                                     {
@@ -969,7 +969,7 @@ namespace EllaVio.HelperClasses
                                                                 AddColors(ref plnt, enty1, tr);
                                                             plnt.ObjectId = i;
                                                             SetPlantProp(ref plnt, enty1, dbm, acTrans);
-                                                            dbs._Plants.Add(plnt);
+                                                            xdbs._Plants.Add(plnt);
                                                         
                                                     }
                                                 }
@@ -980,6 +980,8 @@ namespace EllaVio.HelperClasses
                                             }
                                         }
                                     }
+                                    if (xdbs._Plants.Count > 0)
+                                        EllaVioGV._databaseIds.Add(xdbs);
                                 }
                             }
                             catch (Exception ex)

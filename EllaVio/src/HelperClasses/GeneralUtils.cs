@@ -884,8 +884,9 @@ namespace EllaVio.HelperClasses
         /// <summary>
         /// Adds one or more parts to dbs for a single selected id. An external-reference block
         /// expands into its referenced model space, whose parts go into a DatabaseIds of their own in
-        /// EllaVioGV._databaseIds, and nested references inside it are flattened through AddFromXref. Any other block reference, and every non-block entity, becomes one
-        /// part with IsBlock false. Returns true when dbs holds any parts, including parts added by
+        /// EllaVioGV._databaseIds, and nested references inside it are flattened through
+        /// AddFromXref. Any other block reference, and every non-block entity, becomes one part
+        /// with IsBlock false. Returns true when dbs holds any parts, including parts added by
         /// earlier calls.
         /// </summary>
         internal static bool SetSelectionData(ref DatabaseIds dbs,
